@@ -1,0 +1,9 @@
+namespace Renrozo.Services
+{
+    public interface IMyAppService
+    {
+        void CloseApplication();
+
+        string DeviceId();
+    }
+}
