@@ -1,0 +1,582 @@
+// Stand-in for Unity's engine core (UnityEngine): objects, game objects, components and the frame loop.
+// Only what the plugin uses; Instantiate copies components and their [Serializable] data as Unity does.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+    [AttributeUsage(AttributeTargets.Field)]
+    public class SerializeField : Attribute
+    {
+    }
+
+    public class Object
+    {
+        private bool m_destroyed;
+
+        public string name { get; set; } = "";
+
+        public static implicit operator bool(Object o)
+        {
+            return !ReferenceEquals(o, null) && !o.m_destroyed;
+        }
+
+        public static bool operator ==(Object a, Object b)
+        {
+            bool an = !a, bn = !b;
+            return an || bn ? an && bn : ReferenceEquals(a, b);
+        }
+
+        public static bool operator !=(Object a, Object b)
+        {
+            return !(a == b);
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Object o ? this == o : other == null && !this;
+        }
+
+        public override int GetHashCode()
+        {
+            return base.GetHashCode();
+        }
+
+        public int GetInstanceID()
+        {
+            return GetHashCode();
+        }
+
+        public override string ToString()
+        {
+            return name;
+        }
+
+        public static T Instantiate<T>(T original) where T : Object
+        {
+            return (T)Copy(original, null);
+        }
+
+        public static T Instantiate<T>(T original, Transform parent) where T : Object
+        {
+            return (T)Copy(original, parent);
+        }
+
+        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
+        {
+            T copy = (T)Copy(original, null);
+            Transform t = copy is GameObject go ? go.transform : (copy as Component)?.transform;
+            if (t != null)
+            {
+                t.position = position;
+                t.rotation = rotation;
+            }
+            return copy;
+        }
+
+        public static void Destroy(Object obj)
+        {
+            if (!obj)
+            {
+                return;
+            }
+            if (obj is GameObject go)
+            {
+                foreach (Transform child in go.transform.m_children.ToList())
+                {
+                    Destroy(child.gameObject);
+                }
+                go.transform.SetParent(null);
+                foreach (Component c in go.m_components.ToList())
+                {
+                    Destroy(c);
+                }
+                Engine.s_objects.Remove(go);
+            }
+            else if (obj is Component c)
+            {
+                c.gameObject?.m_components.Remove(c);
+                if (c is MonoBehaviour mb)
+                {
+                    Engine.Call(mb, "OnDestroy");
+                }
+            }
+            obj.m_destroyed = true;
+        }
+
+        public static void DestroyImmediate(Object obj)
+        {
+            Destroy(obj);
+        }
+
+        public static void DontDestroyOnLoad(Object obj)
+        {
+        }
+
+        public static T FindObjectOfType<T>() where T : Object
+        {
+            return FindObjectsOfType<T>().FirstOrDefault();
+        }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return Engine.s_objects.ToList().SelectMany(go => go.m_components).OfType<T>().ToArray();
+        }
+
+        private static Object Copy(Object original, Transform parent)
+        {
+            if (original is GameObject go)
+            {
+                var map = new Dictionary<object, object>();
+                GameObject copy = CopyTree(go, map);
+                foreach (Component c in map.Values.OfType<Component>().ToList())
+                {
+                    Remap(c, map);
+                }
+                copy.name = go.name + "(Clone)";
+                copy.transform.SetParent(parent);
+                copy.Awaken();
+                return copy;
+            }
+            if (original is Component comp)
+            {
+                return ((GameObject)Copy(comp.gameObject, parent)).GetComponent(comp.GetType());
+            }
+            Object o = (Object)original.MemberwiseClone();
+            Remap(o, new Dictionary<object, object>());
+            o.name = original.name + "(Clone)";
+            return o;
+        }
+
+        private static GameObject CopyTree(GameObject go, Dictionary<object, object> map)
+        {
+            var copy = new GameObject(go.name, false);
+            copy.m_active = go.m_active;
+            copy.layer = go.layer;
+            map[go] = copy;
+            foreach (Component c in go.m_components)
+            {
+                Component cc = c is Transform ? copy.transform : (Component)c.MemberwiseClone();
+                cc.m_gameObject = copy;
+                if (!(c is Transform))
+                {
+                    copy.m_components.Add(cc);
+                }
+                map[c] = cc;
+            }
+            copy.transform.localPosition = go.transform.localPosition;
+            copy.transform.rotation = go.transform.rotation;
+            copy.transform.localScale = go.transform.localScale;
+            foreach (Transform child in go.transform.m_children)
+            {
+                CopyTree(child.gameObject, map).transform.SetParent(copy.transform);
+            }
+            return copy;
+        }
+
+        // Unity copies serialized data by value and points references into the copied tree at the copies.
+        private static void Remap(object target, Dictionary<object, object> map)
+        {
+            for (Type t = target.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+            {
+                if (t == typeof(Component) || t == typeof(Transform) || t == typeof(GameObject))
+                {
+                    break;
+                }
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                {
+                    if (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
+                    {
+                        f.SetValue(target, CopyValue(f.GetValue(target), map));
+                    }
+                }
+            }
+        }
+
+        private static object CopyValue(object value, Dictionary<object, object> map)
+        {
+            if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum)
+            {
+                return value;
+            }
+            if (map.TryGetValue(value, out object mapped))
+            {
+                return mapped;
+            }
+            if (value is Object)
+            {
+                return value;
+            }
+            Type type = value.GetType();
+            if (value is Array array)
+            {
+                Array copy = (Array)array.Clone();
+                map[value] = copy;
+                for (int i = 0; i < copy.Length; i++)
+                {
+                    copy.SetValue(CopyValue(copy.GetValue(i), map), i);
+                }
+                return copy;
+            }
+            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            {
+                IList copy = (IList)Activator.CreateInstance(type);
+                map[value] = copy;
+                foreach (object item in (IList)value)
+                {
+                    copy.Add(CopyValue(item, map));
+                }
+                return copy;
+            }
+            if (!type.IsValueType && type.IsDefined(typeof(SerializableAttribute), false) && type.Namespace?.StartsWith("System") != true)
+            {
+                object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
+                map[value] = copy;
+                Remap(copy, map);
+                return copy;
+            }
+            return value;
+        }
+
+        internal void MarkDestroyed()
+        {
+            m_destroyed = true;
+        }
+    }
+
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject, new()
+        {
+            return new T();
+        }
+    }
+
+    public class GameObject : Object
+    {
+        internal readonly List<Component> m_components = new List<Component>();
+        internal bool m_active = true;
+        private readonly Transform m_transform;
+
+        public int layer;
+
+        public GameObject() : this("New Game Object")
+        {
+        }
+
+        public GameObject(string name) : this(name, true)
+        {
+        }
+
+        internal GameObject(string name, bool live)
+        {
+            this.name = name;
+            m_transform = new Transform();
+            m_transform.m_gameObject = this;
+            Engine.s_objects.Add(this);
+        }
+
+        public GameObject gameObject => this;
+
+        public Transform transform => m_transform;
+
+        public bool activeSelf => m_active;
+
+        public bool activeInHierarchy => m_active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
+
+        public void SetActive(bool value)
+        {
+            bool was = activeInHierarchy;
+            m_active = value;
+            if (!was && activeInHierarchy)
+            {
+                Awaken();
+            }
+        }
+
+        internal void Awaken()
+        {
+            if (!activeInHierarchy)
+            {
+                return;
+            }
+            foreach (MonoBehaviour mb in m_components.OfType<MonoBehaviour>().ToList())
+            {
+                mb.Awaken();
+            }
+            foreach (Transform child in m_transform.m_children.ToList())
+            {
+                child.gameObject.Awaken();
+            }
+        }
+
+        public T AddComponent<T>() where T : Component
+        {
+            return (T)AddComponent(typeof(T));
+        }
+
+        public Component AddComponent(Type type)
+        {
+            var c = (Component)Activator.CreateInstance(type, true);
+            c.m_gameObject = this;
+            c.name = name;
+            m_components.Add(c);
+            if (c is MonoBehaviour mb && activeInHierarchy)
+            {
+                mb.Awaken();
+            }
+            return c;
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return type.IsInstanceOfType(m_transform) ? m_transform : m_components.FirstOrDefault(type.IsInstanceOfType);
+        }
+
+        public T GetComponent<T>()
+        {
+            return (T)(object)GetComponent(typeof(T));
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = GetComponent<T>();
+            return component != null;
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return m_components.OfType<T>().ToArray();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return GetComponentsInChildren<T>().FirstOrDefault();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            var list = new List<T>(m_components.OfType<T>());
+            foreach (Transform child in m_transform.m_children)
+            {
+                if (includeInactive || child.gameObject.activeSelf)
+                {
+                    list.AddRange(child.gameObject.GetComponentsInChildren<T>(includeInactive));
+                }
+            }
+            return list.ToArray();
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            for (Transform t = m_transform; t != null; t = t.parent)
+            {
+                T c = t.gameObject.GetComponent<T>();
+                if (c != null)
+                {
+                    return c;
+                }
+            }
+            return default;
+        }
+    }
+
+    public class Component : Object
+    {
+        internal GameObject m_gameObject;
+
+        public GameObject gameObject => m_gameObject;
+
+        public Transform transform => m_gameObject?.transform;
+
+        public string tag { get; set; } = "";
+
+        public T GetComponent<T>()
+        {
+            return m_gameObject.GetComponent<T>();
+        }
+
+        public Component GetComponent(Type type)
+        {
+            return m_gameObject.GetComponent(type);
+        }
+
+        public bool TryGetComponent<T>(out T component)
+        {
+            return m_gameObject.TryGetComponent(out component);
+        }
+
+        public T[] GetComponents<T>()
+        {
+            return m_gameObject.GetComponents<T>();
+        }
+
+        public T GetComponentInChildren<T>()
+        {
+            return m_gameObject.GetComponentInChildren<T>();
+        }
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive = false)
+        {
+            return m_gameObject.GetComponentsInChildren<T>(includeInactive);
+        }
+
+        public T GetComponentInParent<T>()
+        {
+            return m_gameObject.GetComponentInParent<T>();
+        }
+    }
+
+    public class Behaviour : Component
+    {
+        public bool enabled { get; set; } = true;
+
+        public bool isActiveAndEnabled => enabled && gameObject != null && gameObject.activeInHierarchy;
+    }
+
+    public class Coroutine
+    {
+    }
+
+    public class YieldInstruction
+    {
+    }
+
+    public class WaitForSeconds : YieldInstruction
+    {
+        public WaitForSeconds(float seconds)
+        {
+        }
+    }
+
+    public class MonoBehaviour : Behaviour
+    {
+        private bool m_awake;
+        internal bool m_started;
+
+        internal void Awaken()
+        {
+            if (m_awake)
+            {
+                return;
+            }
+            m_awake = true;
+            Engine.s_behaviours.Add(this);
+            Engine.Call(this, "Awake");
+        }
+
+        // Runs the routine through at once, as the plugin's routines finish within their frame here.
+        public Coroutine StartCoroutine(IEnumerator routine)
+        {
+            Engine.Run(routine);
+            return new Coroutine();
+        }
+
+        public void StopAllCoroutines()
+        {
+        }
+
+        public void Invoke(string methodName, float time)
+        {
+            Engine.Call(this, methodName);
+        }
+
+        public void InvokeRepeating(string methodName, float time, float repeatRate)
+        {
+        }
+
+        public void CancelInvoke()
+        {
+        }
+    }
+
+    // Stand-in only (no Unity type): the engine's player loop, driven by the host.
+    public static class Engine
+    {
+        internal static readonly List<GameObject> s_objects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
+        private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+
+        public static int Frame { get; private set; }
+
+        public static bool QuitRequested { get; internal set; }
+
+        public static void Call(object target, string method, params object[] args)
+        {
+            Type type = target.GetType();
+            if (!s_methods.TryGetValue((type, method), out MethodInfo mi))
+            {
+                for (Type t = type; t != null && mi == null; t = t.BaseType)
+                {
+                    mi = t.GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, args.Select(a => a.GetType()).ToArray(), null);
+                }
+                s_methods[(type, method)] = mi;
+            }
+            try
+            {
+                mi?.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                Debug.LogException(e.InnerException);
+            }
+        }
+
+        public static void Run(IEnumerator routine)
+        {
+            try
+            {
+                while (routine.MoveNext())
+                {
+                    if (routine.Current is IEnumerator inner)
+                    {
+                        Run(inner);
+                    }
+                    else if (routine.Current is AsyncOperation op)
+                    {
+                        op.Wait();
+                    }
+                }
+            }
+            catch (Exception e)
+            {
+                Debug.LogException(e);
+            }
+        }
+
+        // One frame: Start for new behaviours, then Update, FixedUpdate and LateUpdate of the enabled ones.
+        public static void RunFrame(float deltaTime)
+        {
+            Time.deltaTime = deltaTime;
+            Time.fixedDeltaTime = deltaTime;
+            Time.time += deltaTime;
+            Frame++;
+            foreach (string step in new[] { "Start", "Update", "FixedUpdate", "LateUpdate" })
+            {
+                foreach (MonoBehaviour mb in s_behaviours.ToList())
+                {
+                    if (!mb || !mb.isActiveAndEnabled)
+                    {
+                        continue;
+                    }
+                    if (step == "Start")
+                    {
+                        if (!mb.m_started)
+                        {
+                            mb.m_started = true;
+                            Call(mb, "Start");
+                        }
+                    }
+                    else
+                    {
+                        Call(mb, step);
+                    }
+                }
+            }
+            s_behaviours.RemoveAll(mb => !mb);
+        }
+    }
+}
