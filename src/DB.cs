@@ -88,7 +88,7 @@ namespace renrozo
                 connection.Open();
                 var queryR = connection.CreateCommand();
                 queryR.CommandText =
-                @"select group from Groups where charname = $c";
+                @"select name from Recipes where groupname not in (select groupname from Groups where charname = $c)";
                 queryR.Parameters.AddWithValue("$c", charname);
                 using (var reader = queryR.ExecuteReader())
                 {
