@@ -12,7 +12,7 @@ namespace UnityEngine
 
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion rotation = Quaternion.identity;
+        public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent
         {
@@ -24,6 +24,12 @@ namespace UnityEngine
         {
             get { return m_parent == null ? localPosition : m_parent.position + localPosition; }
             set { localPosition = m_parent == null ? value : value - m_parent.position; }
+        }
+
+        public Quaternion rotation
+        {
+            get { return m_parent == null ? localRotation : m_parent.rotation * localRotation; }
+            set { localRotation = m_parent == null ? value : Quaternion.Inverse(m_parent.rotation) * value; }
         }
 
         public Vector3 forward => rotation * Vector3.forward;
@@ -40,12 +46,14 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             Vector3 world = position;
+            Quaternion worldRotation = rotation;
             m_parent?.m_children.Remove(this);
             m_parent = parent;
             m_parent?.m_children.Add(this);
             if (worldPositionStays)
             {
                 position = world;
+                rotation = worldRotation;
             }
         }
 
@@ -114,6 +122,14 @@ namespace UnityEngine
         }
 
         public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
+
+        public static Quaternion Inverse(Quaternion q) => new Quaternion(-q.x, -q.y, -q.z, q.w);
+
+        public static Quaternion operator *(Quaternion a, Quaternion b) => new Quaternion(
+            a.w * b.x + a.x * b.w + a.y * b.z - a.z * b.y,
+            a.w * b.y - a.x * b.z + a.y * b.w + a.z * b.x,
+            a.w * b.z + a.x * b.y - a.y * b.x + a.z * b.w,
+            a.w * b.w - a.x * b.x - a.y * b.y - a.z * b.z);
 
         public static Vector3 operator *(Quaternion q, Vector3 v)
         {

@@ -137,7 +137,7 @@ namespace UnityEngine
                     Remap(c, map);
                 }
                 copy.name = go.name + "(Clone)";
-                copy.transform.SetParent(parent);
+                copy.transform.SetParent(parent, false);
                 copy.Awaken();
                 return copy;
             }
@@ -153,7 +153,7 @@ namespace UnityEngine
 
         private static GameObject CopyTree(GameObject go, Dictionary<object, object> map)
         {
-            var copy = new GameObject(go.name, false);
+            var copy = new GameObject(go.name, true);
             copy.m_active = go.m_active;
             copy.layer = go.layer;
             map[go] = copy;
@@ -168,11 +168,11 @@ namespace UnityEngine
                 map[c] = cc;
             }
             copy.transform.localPosition = go.transform.localPosition;
-            copy.transform.rotation = go.transform.rotation;
+            copy.transform.localRotation = go.transform.localRotation;
             copy.transform.localScale = go.transform.localScale;
             foreach (Transform child in go.transform.m_children)
             {
-                CopyTree(child.gameObject, map).transform.SetParent(copy.transform);
+                CopyTree(child.gameObject, map).transform.SetParent(copy.transform, false);
             }
             return copy;
         }
@@ -259,6 +259,7 @@ namespace UnityEngine
     {
         internal readonly List<Component> m_components = new List<Component>();
         internal bool m_active = true;
+        private readonly bool m_scene;
         private readonly Transform m_transform;
 
         public int layer;
@@ -271,12 +272,17 @@ namespace UnityEngine
         {
         }
 
+        // A GameObject that is not live is an asset (a prefab in a bundle): outside the scene, never awake.
         internal GameObject(string name, bool live)
         {
             this.name = name;
+            m_scene = live;
             m_transform = new Transform();
             m_transform.m_gameObject = this;
-            Engine.s_objects.Add(this);
+            if (live)
+            {
+                Engine.s_objects.Add(this);
+            }
         }
 
         public GameObject gameObject => this;
@@ -285,7 +291,7 @@ namespace UnityEngine
 
         public bool activeSelf => m_active;
 
-        public bool activeInHierarchy => m_active && (m_transform.parent == null || m_transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => m_active && (m_transform.parent == null ? m_scene : m_transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
