@@ -2,7 +2,6 @@
 // Every object lives in this process: its view is the owner, and the RPCs it is sent are delivered here.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
 
 public partial class ZDOMan
