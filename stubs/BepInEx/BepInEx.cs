@@ -16,14 +16,14 @@ namespace BepInEx
         {
             this.GUID = GUID;
             this.Name = Name;
-            this.Version = new Version(Version);
+            this.Version = new System.Version(Version);
         }
 
         public string GUID { get; }
 
         public string Name { get; }
 
-        public Version Version { get; }
+        public System.Version Version { get; }
     }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
