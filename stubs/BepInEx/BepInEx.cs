@@ -1,4 +1,4 @@
-// Stand-in for the BepInEx mod loader: the plugin base class, its attributes, the loaded-plugin list and the paths.
+// Stand-in for the BepInEx mod loader: the plugin base class, its attributes, the loaded-plugin list, the paths, HarmonyX's UnpatchSelf.
 using System;
 using System.Collections.Generic;
 using UnityEngine;
@@ -63,5 +63,17 @@ namespace BepInEx.Configuration
     // The plugin names this namespace in its using lines only.
     public class ConfigFile
     {
+    }
+}
+
+namespace HarmonyLib
+{
+    // BepInEx ships HarmonyX, whose Harmony has UnpatchSelf; on Lib.Harmony it is this extension.
+    public static class HarmonyXExtensions
+    {
+        public static void UnpatchSelf(this Harmony harmony)
+        {
+            harmony.UnpatchAll(harmony.Id);
+        }
     }
 }
