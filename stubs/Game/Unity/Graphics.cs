@@ -1,5 +1,6 @@
-// Stand-in for Unity's rendering and UI (UnityEngine, UnityEngine.UI, UnityEngine.PostProcessing, TMPro): what the plugin sets.
+// Stand-in for Unity's rendering, animation and UI (UnityEngine, UnityEngine.UI, UnityEngine.PostProcessing, TMPro): what the plugin sets.
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace UnityEngine
@@ -25,6 +26,21 @@ namespace UnityEngine
 
     public class RectTransform : Transform
     {
+    }
+
+    public class Animator : Behaviour
+    {
+        private readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
+
+        public bool GetBool(int id)
+        {
+            return m_bools.TryGetValue(id, out bool value) && value;
+        }
+
+        public void SetBool(int id, bool value)
+        {
+            m_bools[id] = value;
+        }
     }
 
     public class ParticleSystem : Component
@@ -59,6 +75,11 @@ namespace UnityEngine.UI
         public Color color { get; set; } = Color.white;
 
         public bool raycastTarget { get; set; } = true;
+    }
+
+    public class Toggle : MonoBehaviour
+    {
+        public bool isOn { get; set; }
     }
 
     public class Image : Graphic
