@@ -327,6 +327,7 @@ namespace renrozo.Patches
         [HarmonyPatch(typeof(ZNet), nameof(ZNet.IsAllowed))]
         public static class CharWhitelist
         {
+            [HarmonyPriority(Priority.High)]
             private static bool Prefix(ref bool __result, string hostName, string playerName, ZNet __instance)
             {
                 string hostplayer = hostName + "|" + playerName;
@@ -379,6 +380,7 @@ namespace renrozo.Patches
         [HarmonyPatch(typeof(ZNet), nameof(ZNet.CheckWhiteList))]
         public static class CheckCharWhitelist
         {
+            [HarmonyPriority(Priority.High)]
             private static bool Prefix(ZNet __instance)
             {
                 if (__instance.m_peers != null)
