@@ -106,11 +106,9 @@ namespace TMPro
 
     public class TMP_FontAsset : ScriptableObject
     {
-        public Font sourceFontFile { get; private set; }
-
         public static TMP_FontAsset CreateFontAsset(Font font)
         {
-            return new TMP_FontAsset { sourceFontFile = font, name = font.name };
+            return new TMP_FontAsset { name = font.name };
         }
     }
 
