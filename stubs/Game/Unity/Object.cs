@@ -17,7 +17,13 @@ namespace UnityEngine
     {
         private bool m_destroyed;
 
-        public string name { get; set; } = "";
+        private string m_name = "";
+
+        public virtual string name
+        {
+            get { return m_name; }
+            set { m_name = value; }
+        }
 
         public static implicit operator bool(Object o)
         {
@@ -132,9 +138,9 @@ namespace UnityEngine
             {
                 var map = new Dictionary<object, object>();
                 GameObject copy = CopyTree(go, map);
-                foreach (Component c in map.Values.OfType<Component>().ToList())
+                foreach (KeyValuePair<object, object> pair in map.Where(p => p.Key is Component).ToList())
                 {
-                    Remap(c, map);
+                    CopySerialized(pair.Key, pair.Value, map);
                 }
                 copy.name = go.name + "(Clone)";
                 copy.transform.SetParent(parent, false);
@@ -145,8 +151,8 @@ namespace UnityEngine
             {
                 return ((GameObject)Copy(comp.gameObject, parent)).GetComponent(comp.GetType());
             }
-            Object o = (Object)original.MemberwiseClone();
-            Remap(o, new Dictionary<object, object>());
+            Object o = (Object)Activator.CreateInstance(original.GetType(), true);
+            CopySerialized(original, o, new Dictionary<object, object>());
             o.name = original.name + "(Clone)";
             return o;
         }
@@ -159,7 +165,7 @@ namespace UnityEngine
             map[go] = copy;
             foreach (Component c in go.m_components)
             {
-                Component cc = c is Transform ? copy.transform : (Component)c.MemberwiseClone();
+                Component cc = c is Transform ? copy.transform : (Component)Activator.CreateInstance(c.GetType(), true);
                 cc.m_gameObject = copy;
                 if (!(c is Transform))
                 {
@@ -177,10 +183,15 @@ namespace UnityEngine
             return copy;
         }
 
-        // Unity copies serialized data by value and points references into the copied tree at the copies.
-        private static void Remap(object target, Dictionary<object, object> map)
+        // Unity makes fresh objects, copies their serialized data by value and points references into the
+        // copied tree at the copies.
+        private static void CopySerialized(object source, object target, Dictionary<object, object> map)
         {
-            for (Type t = target.GetType(); t != null && t != typeof(Object); t = t.BaseType)
+            if (source is Behaviour b)
+            {
+                ((Behaviour)target).enabled = b.enabled;
+            }
+            for (Type t = source.GetType(); t != null && t != typeof(Object); t = t.BaseType)
             {
                 if (t == typeof(Component) || t == typeof(Transform) || t == typeof(GameObject))
                 {
@@ -190,7 +201,7 @@ namespace UnityEngine
                 {
                     if (f.IsPublic || f.IsDefined(typeof(SerializeField), false))
                     {
-                        f.SetValue(target, CopyValue(f.GetValue(target), map));
+                        f.SetValue(target, CopyValue(f.GetValue(source), map));
                     }
                 }
             }
@@ -235,7 +246,7 @@ namespace UnityEngine
             {
                 object copy = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(value, null);
                 map[value] = copy;
-                Remap(copy, map);
+                CopySerialized(copy, copy, map);
                 return copy;
             }
             return value;
@@ -328,7 +339,6 @@ namespace UnityEngine
         {
             var c = (Component)Activator.CreateInstance(type, true);
             c.m_gameObject = this;
-            c.name = name;
             m_components.Add(c);
             if (c is MonoBehaviour mb && activeInHierarchy)
             {
@@ -397,6 +407,20 @@ namespace UnityEngine
         public GameObject gameObject => m_gameObject;
 
         public Transform transform => m_gameObject?.transform;
+
+        // As in Unity, a component's name is its game object's.
+        public override string name
+        {
+            get { return m_gameObject != null ? m_gameObject.name : base.name; }
+            set
+            {
+                if (m_gameObject != null)
+                {
+                    m_gameObject.name = value;
+                }
+                base.name = value;
+            }
+        }
 
         public string tag { get; set; } = "";
 
@@ -487,15 +511,17 @@ namespace UnityEngine
 
         public void Invoke(string methodName, float time)
         {
-            Engine.Call(this, methodName);
+            InvokeRepeating(methodName, time, -1f);
         }
 
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
+            Engine.s_invokes.Add(new Engine.Invocation { m_target = this, m_method = methodName, m_next = Time.time + time, m_rate = repeatRate });
         }
 
         public void CancelInvoke()
         {
+            Engine.s_invokes.RemoveAll(i => i.m_target == this);
         }
     }
 
@@ -505,6 +531,15 @@ namespace UnityEngine
         internal static readonly List<GameObject> s_objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_methods = new Dictionary<(Type, string), MethodInfo>();
+        internal static readonly List<Invocation> s_invokes = new List<Invocation>();
+
+        internal class Invocation
+        {
+            public MonoBehaviour m_target;
+            public string m_method;
+            public float m_next;
+            public float m_rate;
+        }
 
         public static int Frame { get; private set; }
 
@@ -582,7 +617,21 @@ namespace UnityEngine
                     }
                 }
             }
+            foreach (Invocation i in s_invokes.ToList())
+            {
+                if (!i.m_target || !i.m_target.gameObject.activeInHierarchy || i.m_next > Time.time)
+                {
+                    continue;
+                }
+                if (i.m_rate < 0f)
+                {
+                    s_invokes.Remove(i);
+                }
+                i.m_next += i.m_rate;
+                Call(i.m_target, i.m_method);
+            }
             s_behaviours.RemoveAll(mb => !mb);
+            s_invokes.RemoveAll(i => !i.m_target);
         }
     }
 }
