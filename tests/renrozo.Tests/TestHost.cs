@@ -1,0 +1,35 @@
+using RenrozoHost;
+using System;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace renrozo.Tests
+{
+    // Starts the plugin as the start example does: BepInEx loads it from the test's output folder (the plugins
+    // folder), then the game boots a fresh scene.
+    public static class TestHost
+    {
+        public static void Server()
+        {
+            Boot(Host.BootServer);
+        }
+
+        public static void Client()
+        {
+            Boot(Host.BootClient);
+        }
+
+        private static void Boot(Action boot)
+        {
+            if (!Host.s_manager)
+            {
+                Host.LoadPlugins(AppContext.BaseDirectory);
+            }
+            UnityEngine.Object.Destroy(Host.s_scene);
+            boot();
+            Engine.RunFrame(0.02f);
+        }
+    }
+}
