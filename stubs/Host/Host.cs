@@ -109,6 +109,19 @@ namespace RenrozoHost
             s_scene = LoadScene("_StartScene", typeof(FejdStartup));
         }
 
+        // A client in the game's main scene, begun behind the plugin's checks on ZNet.Awake (MyPatches'
+        // mod check unpatches a client without ModifyDataRate there): ZNet is set up without its Awake.
+        public static void BootClientGame()
+        {
+            ZNet.m_isServer = false;
+            s_scene = LoadScene("_GameMain", typeof(ZNetScene), typeof(ObjectDB), typeof(ZoneSystem), typeof(EnvMan), typeof(Game));
+            s_scene.SetActive(false);
+            ZNet net = s_scene.AddComponent<ZNet>();
+            net.Setup();
+            Engine.SkipAwake(net);
+            s_scene.SetActive(true);
+        }
+
         public static GameObject LoadScene(string name, params Type[] components)
         {
             var root = new GameObject(name);

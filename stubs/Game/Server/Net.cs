@@ -43,6 +43,12 @@ public partial class ZNet : MonoBehaviour
 
     public void Awake()
     {
+        Setup();
+    }
+
+    // Stand-in only: what Awake does, for a start that begins behind the plugin's checks on ZNet.Awake.
+    public void Setup()
+    {
         s_instance = this;
         m_routedRpc = new ZRoutedRpc(m_isServer);
         m_zdoMan = new ZDOMan(m_zdoSectorsWidth);

@@ -487,7 +487,7 @@ namespace UnityEngine
         private bool m_awake;
         internal bool m_started;
 
-        internal void Awaken()
+        internal void Awaken(bool callAwake = true)
         {
             if (m_awake)
             {
@@ -495,7 +495,10 @@ namespace UnityEngine
             }
             m_awake = true;
             Engine.s_behaviours.Add(this);
-            Engine.Call(this, "Awake");
+            if (callAwake)
+            {
+                Engine.Call(this, "Awake");
+            }
         }
 
         // Runs the routine through at once, as the plugin's routines finish within their frame here.
@@ -564,6 +567,13 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+        }
+
+        // Stand-in only: the behaviour counts as awake without its Awake being called, for a start that
+        // begins behind a check that runs there.
+        public static void SkipAwake(MonoBehaviour behaviour)
+        {
+            behaviour.Awaken(false);
         }
 
         public static void Run(IEnumerator routine)
