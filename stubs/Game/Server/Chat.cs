@@ -64,6 +64,7 @@ public partial class Terminal : MonoBehaviour
     {
         new ConsoleCommand("say", "chat message", args => Say(args, Talker.Type.Normal));
         new ConsoleCommand("s", "shout message", args => Say(args, Talker.Type.Shout));
+        AddCheats();
     }
 
     private static void Say(ConsoleEventArgs args, Talker.Type type)
@@ -124,6 +125,7 @@ public partial class Chat : Terminal
     public void Awake()
     {
         s_instance = this;
+        ZRoutedRpc.instance.Register<Vector3, int, UserInfo, string, string>("ChatMessage", RPC_ChatMessage);
     }
 
     private void Update()

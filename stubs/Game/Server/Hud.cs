@@ -94,7 +94,8 @@ public partial class Minimap : MonoBehaviour
 {
     public enum PinType
     {
-        Death = 4
+        Death = 4,
+        Shout = 7
     }
 
     public class PinData
