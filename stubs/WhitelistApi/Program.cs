@@ -65,6 +65,10 @@ internal static class Program
     {
         string path = req.Url.AbsolutePath.TrimEnd('/');
         string route = req.HttpMethod + " " + path;
+        if (req.HttpMethod == "GET")
+        {
+            Console.WriteLine(route);
+        }
         switch (route)
         {
             case "GET /db/whitelist":

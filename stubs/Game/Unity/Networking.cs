@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Text.Encodings.Web;
 using System.Text.Json;
 using System.Threading.Tasks;
 
@@ -118,7 +119,8 @@ namespace SimpleJson
 {
     public static class SimpleJson
     {
-        private static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { IncludeFields = true };
+        // As SimpleJson, characters past ASCII are written as they are, not escaped.
+        private static readonly JsonSerializerOptions s_options = new JsonSerializerOptions { IncludeFields = true, Encoder = JavaScriptEncoder.UnsafeRelaxedJsonEscaping };
 
         public static string SerializeObject(object json)
         {
