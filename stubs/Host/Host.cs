@@ -21,14 +21,15 @@ namespace RenrozoHost
 
         public static int Main(string[] args)
         {
-            if (args.Length < 1 || args[0] != "server" && args[0] != "client")
+            if (args.Length < 1 || args[0] != "server" && args[0] != "client" && args[0] != "client-game")
             {
-                Console.Error.WriteLine("usage: renrozo-host server|client [--frames N] [--plugins DIR]");
+                Console.Error.WriteLine("usage: renrozo-host server|client|client-game [--frames N] [--plugins DIR] [--name NAME] [--awake]");
                 return 2;
             }
             int frames = -1;
             string plugins = AppContext.BaseDirectory;
-            for (int i = 1; i + 1 < args.Length; i += 2)
+            string name = "Bjorn";
+            for (int i = 1; i + 1 < args.Length; i++)
             {
                 if (args[i] == "--frames")
                 {
@@ -38,6 +39,10 @@ namespace RenrozoHost
                 {
                     plugins = args[i + 1];
                 }
+                else if (args[i] == "--name")
+                {
+                    name = args[i + 1];
+                }
             }
             bool stop = false;
             Console.CancelKeyPress += (sender, e) =>
@@ -46,9 +51,19 @@ namespace RenrozoHost
                 stop = true;
             };
             LoadPlugins(plugins);
+            if (args[0] == "client-game")
+            {
+                RunClientGame(name, args.Contains("--awake"));
+                Stop();
+                return 0;
+            }
             if (args[0] == "server")
             {
-                BootServer();
+                if (StartDedicated())
+                {
+                    BootServer();
+                    s_scene.AddComponent<Clients>();
+                }
             }
             else
             {
@@ -95,30 +110,37 @@ namespace RenrozoHost
             }
         }
 
-        // The game's main scene as a dedicated server boots it.
+        // The game's main scene as a dedicated server boots it, through the start scene.
         public static void BootServer()
         {
             ZNet.m_isServer = true;
+            PassStartScene();
             s_scene = LoadScene("_GameMain", typeof(ZNetScene), typeof(ObjectDB), typeof(ZNet), typeof(ZoneSystem), typeof(EnvMan), typeof(Game));
         }
 
-        // The game's start scene: the main menu.
+        // The game's start scene: the main menu (FejdStartup with the menu's ObjectDB, ZNetScene).
         public static void BootClient()
         {
             ZNet.m_isServer = false;
-            s_scene = LoadScene("_StartScene", typeof(FejdStartup));
+            s_scene = LoadScene("_StartScene", typeof(FejdStartup), typeof(ZNetScene));
         }
 
         // A client in the game's main scene, begun behind the plugin's checks on ZNet.Awake (MyPatches'
-        // mod check unpatches a client without ModifyDataRate there): ZNet is set up without its Awake.
-        public static void BootClientGame()
+        // mod check unpatches a client without ModifyDataRate there): ZNet is set up without its Awake
+        // (behindChecks false: with its Awake, as the game boots it).
+        public static void BootClientGame(bool behindChecks = true)
         {
             ZNet.m_isServer = false;
+            PassStartScene();
             s_scene = LoadScene("_GameMain", typeof(ZNetScene), typeof(ObjectDB), typeof(ZoneSystem), typeof(EnvMan), typeof(Game));
             s_scene.SetActive(false);
             ZNet net = s_scene.AddComponent<ZNet>();
-            net.Setup();
-            Engine.SkipAwake(net);
+            if (behindChecks)
+            {
+                net.Setup();
+                Engine.SkipAwake(net);
+            }
+            AddClientScene(s_scene);
             s_scene.SetActive(true);
         }
 
@@ -128,17 +150,19 @@ namespace RenrozoHost
             root.SetActive(false);
             foreach (Type type in components)
             {
-                root.AddComponent(type);
+                SetSceneData(root.AddComponent(type));
             }
             root.SetActive(true);
             return root;
         }
 
-        // The host stops: the scene and the plugins are destroyed (their OnDestroy runs).
+        // The host stops: the scene and the plugins are destroyed (their OnDestroy runs); a new start loads the
+        // game's data anew.
         public static void Stop()
         {
             Object.Destroy(s_scene);
             Object.Destroy(s_manager);
+            s_vanilla = null;
             Console.WriteLine("[host] stopped after frame " + Engine.Frame);
         }
     }

@@ -21,6 +21,13 @@ namespace renrozo.Tests
             Boot(Host.BootClient);
         }
 
+        // A client in the game's main scene, behind the plugin's checks on ZNet.Awake, its player spawned.
+        public static Player ClientGame(string name)
+        {
+            Boot(() => Host.BootClientGame());
+            return Host.EnterGame(name);
+        }
+
         private static void Boot(Action boot)
         {
             if (!Host.s_manager)
