@@ -7,6 +7,7 @@ using System.Linq;
 using System.Net;
 using System.Text.Json;
 using System.Threading;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -27,11 +28,21 @@ namespace renrozo.Tests
         {
             File.Copy(Path.Combine(AppContext.BaseDirectory, "whitelist.json"), State);
             Utils.SetSaveDataPath(m_dir);
-            m_api = Run("dotnet", "WhitelistApi.dll", State);
-            var ready = new ManualResetEventSlim();
-            m_api.OutputDataReceived += (sender, e) => ready.Set();
-            m_api.BeginOutputReadLine();
-            Assert.True(ready.Wait(30000) && !m_api.HasExited, "the API replacement did not start on port 3333");
+            // Another run's API replacement may hold the port a while.
+            for (int i = 0; (m_api = StartApi(State)) == null; i++)
+            {
+                Assert.True(i < 30, "the API replacement did not start on port 3333");
+                Thread.Sleep(1000);
+            }
+        }
+
+        private static Process StartApi(string state)
+        {
+            Process api = Run("dotnet", "WhitelistApi.dll", state);
+            var first = new TaskCompletionSource<string>();
+            api.OutputDataReceived += (sender, e) => first.TrySetResult(e.Data);
+            api.BeginOutputReadLine();
+            return first.Task.Wait(30000) && first.Task.Result != null ? api : null;
         }
 
         public void Dispose()
