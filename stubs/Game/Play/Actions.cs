@@ -158,6 +158,11 @@ public partial class Player
     // The piece is built where the player placed its ghost; the builder is its creator.
     public bool PlacePiece(Piece piece, Vector3 position, Quaternion rotation)
     {
+        if (InInterior(transform))
+        {
+            Message(MessageHud.MessageType.Center, "$msg_notindungeon");
+            return false;
+        }
         GameObject go = Instantiate(piece.gameObject, position, rotation);
         go.GetComponent<Piece>()?.SetCreator(GetPlayerID());
         PrivateArea area = go.GetComponent<PrivateArea>();

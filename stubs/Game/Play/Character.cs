@@ -310,7 +310,7 @@ public partial class Player : Humanoid
         m_firstSpawn = false;
     }
 
-    public void OnDeath()
+    protected override void OnDeath()
     {
         m_nview.GetZDO().Set("dead", true);
         CreateDeathEffects();
@@ -333,7 +333,7 @@ public partial class Player : Humanoid
         {
             return;
         }
-        foreach (ItemDrop.ItemData item in m_inventory.GetAllItems().ToArray())
+        foreach (ItemDrop.ItemData item in m_inventory.GetAllItems().FindAll(i => i.m_equipped))
         {
             UnequipItem(item, false);
         }

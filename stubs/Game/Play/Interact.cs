@@ -28,6 +28,7 @@ public partial class Container : MonoBehaviour
         if (m_nview != null && m_nview.IsValid())
         {
             m_nview.Register<long>("RequestOpen", RPC_RequestOpen);
+            m_nview.Register<bool>("OpenRespons", RPC_OpenRespons);
         }
     }
 
@@ -73,11 +74,16 @@ public partial class Door : MonoBehaviour
 public partial class Fireplace : MonoBehaviour
 {
     public float m_secPerFuel = 3f;
+    public float m_startFuel = 1f;
     public ZNetView m_nview;
 
     private void Awake()
     {
         m_nview = GetComponent<ZNetView>();
+        if (m_nview.IsOwner() && m_nview.GetZDO().GetFloat("fuel", -1f) == -1f)
+        {
+            m_nview.GetZDO().Set("fuel", m_startFuel);
+        }
         InvokeRepeating("UpdateFireplace", 0f, 2f);
     }
 

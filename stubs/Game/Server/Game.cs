@@ -1,5 +1,5 @@
-// Stand-in for the game Valheim's session and world classes: Game, PlayerProfile, PlayerStatType, ZoneSystem, Heightmap,
-// EnvMan, EnvSetup, World.
+// Stand-in for the game Valheim's session and world classes: Game, PlayerProfile, PlayerStatType, ZoneSystem,
+// ZoneVegetation, Heightmap, EnvMan, EnvSetup, World.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -32,6 +32,12 @@ public partial class Game : MonoBehaviour
             if (m_respawnWait <= 0f)
             {
                 m_requestRespawn = false;
+                if (Player.m_localPlayer)
+                {
+                    // The dead player is saved and its body goes.
+                    m_playerProfile.SavePlayerData(Player.m_localPlayer);
+                    Destroy(Player.m_localPlayer.gameObject);
+                }
                 SpawnPlayer(m_respawnAfterDeath ? Vector3.zero : m_playerProfile.m_logoutPoint);
             }
         }
@@ -102,6 +108,7 @@ public partial class PlayerProfile
     public void LoadPlayerData(Player player)
     {
         player.SetPlayerID(m_playerID, m_playerName);
+        LoadSaved(player);
     }
 
     public void SetLogoutPoint(Vector3 point)
@@ -150,12 +157,19 @@ public partial class ZoneSystem : MonoBehaviour
     private static ZoneSystem s_instance;
 
     public HashSet<string> m_globalKeys = new HashSet<string>();
+    public List<ZoneVegetation> m_vegetation = new List<ZoneVegetation>();
 
     public static ZoneSystem instance => s_instance;
 
     private void Awake()
     {
         s_instance = this;
+        SetupLocations();
+    }
+
+    // The world's locations and vegetation are set up here (the stand-in has no locations).
+    public void SetupLocations()
+    {
     }
 
     public void ResetGlobalKeys()
@@ -171,6 +185,15 @@ public partial class ZoneSystem : MonoBehaviour
         height = heightmap ? heightmap.transform.position.y : 0f;
         return heightmap;
     }
+}
+
+// A plant or tree that the world generator spreads over the zones.
+[Serializable]
+public partial class ZoneVegetation
+{
+    public string m_name = "veg";
+    public GameObject m_prefab;
+    public bool m_enable = true;
 }
 
 // A square of ground around its position, m_width * m_scale wide, with a biome in each corner.

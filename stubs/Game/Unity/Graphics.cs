@@ -88,8 +88,10 @@ namespace UnityEngine.UI
 
     public class Text : Graphic
     {
+        [field: SerializeField]
         public string text { get; set; } = "";
 
+        [field: SerializeField]
         public Font font { get; set; }
 
         public int fontSize { get; set; } = 14;

@@ -127,9 +127,10 @@ namespace UnityEngine
             return FindObjectsOfType<T>().FirstOrDefault();
         }
 
+        // The active objects' (no prefabs, nothing inactive), as Unity's.
         public static T[] FindObjectsOfType<T>() where T : Object
         {
-            return Engine.s_objects.ToList().SelectMany(go => go.m_components).OfType<T>().ToArray();
+            return Engine.s_objects.Where(go => go.activeInHierarchy).SelectMany(go => go.m_components).OfType<T>().ToArray();
         }
 
         private static Object Copy(Object original, Transform parent)
@@ -567,6 +568,13 @@ namespace UnityEngine
             {
                 Debug.LogException(e.InnerException);
             }
+        }
+
+        // Stand-in only: a prefab as the game's files hold it (outside the scene, never awake), for the host that
+        // loads the game's data.
+        public static GameObject CreatePrefab(string name)
+        {
+            return new GameObject(name, false);
         }
 
         // Stand-in only: the behaviour counts as awake without its Awake being called, for a start that
