@@ -195,7 +195,14 @@ namespace renrozo.Tests
             Assert.Equal(1000f, player.m_seman.GetStatusEffect("Wounded".GetStableHashCode()).m_time);
             Assert.Equal(1000f, player.m_timeSinceDeath);
 
+            player.SetIntro(true);
             Build(player, "sign").GetComponent<Sign>().SetText("hello");
+            Build(player, "portal_wood").GetComponent<TeleportWorld>().SetText("home");
+            Build(player, "Cart").GetComponent<Vagon>().Interact(player, false, false);
+            InventoryGui.instance.m_craftRecipe = ObjectDB.instance.m_recipes.First(r => r.m_item.name == "SwordBronze");
+            InventoryGui.instance.OnCraftPressed();
+            Chat.instance.m_input.text = "/help";
+            Chat.instance.InputText();
             GameObject raft = Build(player, "Raft");
             raft.GetComponentInChildren<ShipControlls>().Interact(player, false, false);
             raft.GetComponent<WearNTear>().Damage(new HitData { m_damage = new DamageTypes { m_blunt = 1000f } });
@@ -213,7 +220,9 @@ namespace renrozo.Tests
             Assert.Equal(new[]
             {
                 "equip|$item_sword_bronze|Bjorn| | uncrafted | ", "equip|$item_sword_bronze|Bjorn| | uncrafted | ",
-                "consume|Bandage|Bjorn| | uncrafted | ", "piece created|sign(Clone)|Bjorn|", "sign_text|hello|Bjorn|",
+                "consume|Bandage|Bjorn| | uncrafted | ", "Fresh||Bjorn|", "piece created|sign(Clone)|Bjorn|", "sign_text|hello|Bjorn|",
+                "piece created|portal_wood(Clone)|Bjorn|", "teleport_text|home|Bjorn|", "piece created|Cart(Clone)|Bjorn|",
+                "cart control|Cart(Clone)|Bjorn|Bjorn", "item created|$item_sword_bronze|Bjorn|", "CHEAT COMMAND|help|Bjorn|", "chat_text|/help|Bjorn|",
                 "piece created|Raft(Clone)|Bjorn|", "ship created|Raft(Clone)||Bjorn", "ship controlled|Raft(Clone)|Bjorn|Bjorn",
                 "piece destroyed|Raft(Clone)|Bjorn|Bjorn", "ship destroyed|Raft(Clone)|Bjorn|Bjorn",
                 "piece created|piece_chest_wood(Clone)|Bjorn|", "chest open|piece_chest_wood(Clone)|Bjorn|Bjorn",
