@@ -5,7 +5,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.Json;
 using UnityEngine;
 using UnityEngine.PostProcessing;
 using UnityEngine.UI;
@@ -225,9 +224,7 @@ namespace RenrozoHost
                     Chat.instance.m_input.text = "";
                     break;
                 case "rpc":
-                    object[] args = JsonSerializer.Deserialize<JsonElement[]>(rest.Substring(a[0].Length))
-                        .Select(e => e.ValueKind == JsonValueKind.String ? e.GetString() : (object)e.GetBoolean()).ToArray();
-                    ZRoutedRpc.instance.HandleRoutedRPC(ServerID, a[0], args);
+                    ZRoutedRpc.instance.HandleRoutedRPC(ServerID, a[0], JsonArgs(rest.Substring(a[0].Length)));
                     break;
                 case "hear":
                     Hear((Talker.Type)Enum.Parse(typeof(Talker.Type), a[0], true), float.Parse(a[1], CultureInfo.InvariantCulture), string.Join(" ", a.Skip(2)));

@@ -52,9 +52,7 @@ namespace RenrozoHost
             }
             else if (w[0] == "rpc" && w.Length >= 3 && s_connected.ContainsKey(w[1]))
             {
-                object[] args = JsonSerializer.Deserialize<JsonElement[]>(w.Length > 3 ? w[3] : "[]")
-                    .Select(e => e.ValueKind == JsonValueKind.String ? e.GetString() : (object)e.GetBoolean()).ToArray();
-                ZRoutedRpc.instance.HandleRoutedRPC(s_connected[w[1]].m_uid, w[2], args);
+                ZRoutedRpc.instance.HandleRoutedRPC(s_connected[w[1]].m_uid, w[2], JsonArgs(w.Length > 3 ? w[3] : "[]"));
             }
             else if (w[0] == "disconnect" && w.Length == 2 && s_connected.ContainsKey(w[1]))
             {
@@ -64,6 +62,13 @@ namespace RenrozoHost
             {
                 Console.WriteLine("[net] not understood: " + line);
             }
+        }
+
+        // A routed call's arguments written as a JSON array of strings and booleans.
+        public static object[] JsonArgs(string json)
+        {
+            return JsonSerializer.Deserialize<JsonElement[]>(json)
+                .Select(e => e.ValueKind == JsonValueKind.String ? e.GetString() : (object)e.GetBoolean()).ToArray();
         }
 
         // What the server sent since the last print: routed calls, and calls on each connection.
