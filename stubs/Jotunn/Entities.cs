@@ -93,10 +93,36 @@ namespace Jotunn.Entities
         public CustomRecipe(RecipeConfig config)
         {
             Config = config;
+            Recipe = ScriptableObject.CreateInstance<Recipe>();
+            Recipe.name = config.Name;
+            Recipe.m_amount = config.Amount;
+            Recipe.m_enabled = config.Enabled;
+            Recipe.m_minStationLevel = config.MinStationLevel;
         }
 
         // The recipe by name: item, stations and requirements.
         internal RecipeConfig Config { get; }
+
+        // The game's recipe; its item, stations and requirements are set when the game has loaded its prefabs.
+        public Recipe Recipe { get; }
+
+        // The names resolved to the game's prefabs; false (logged) where one is missing.
+        internal bool Resolve()
+        {
+            ItemDrop item = Names.Item(Config.Item);
+            Piece.Requirement[] resources = Names.Requirements(Config.Requirements, out string missing);
+            bool stations = Names.Station(Config.CraftingStation, out CraftingStation station) & Names.Station(Config.RepairStation, out CraftingStation repair);
+            if (!item || resources == null || !stations)
+            {
+                Logger.LogWarning("Recipe " + Config.Name + " not added: there is no " + (!item ? Config.Item : missing ?? "crafting station " + Config.CraftingStation + " " + Config.RepairStation));
+                return false;
+            }
+            Recipe.m_item = item;
+            Recipe.m_craftingStation = station;
+            Recipe.m_repairStation = repair;
+            Recipe.m_resources = resources;
+            return true;
+        }
     }
 
     public class CustomStatusEffect

@@ -1,7 +1,9 @@
-// Replacement of the Jotunn modding library (Jotunn.Managers): they keep what the plugin adds, for the game's
-// load points (ZNetScene and ObjectDB), where they also raise the events that the plugin hooks its content on.
+// Replacement of the Jotunn modding library (Jotunn.Managers): they keep what the plugin adds and put it into the
+// game at its load points (LoadPoints), where they also raise the events that the plugin hooks its content on.
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using Jotunn.Configs;
 using Jotunn.Entities;
 using UnityEngine;
 using Object = UnityEngine.Object;
@@ -40,7 +42,8 @@ namespace Jotunn.Managers
             return true;
         }
 
-        // The plugin's prefab of that name, else the game's, else null.
+        // The plugin's prefab of that name, else the game's, else null. The game's prefabs are in memory before
+        // its ZNetScene awakes: the scene's ZNetScene holds them.
         public GameObject GetPrefab(string name)
         {
             if (Prefabs.TryGetValue(name, out GameObject prefab))
@@ -48,7 +51,39 @@ namespace Jotunn.Managers
                 return prefab;
             }
             GameObject game = ZNetScene.instance ? ZNetScene.instance.GetPrefab(name) : null;
-            return game || !ObjectDB.instance ? game : ObjectDB.instance.GetItemPrefab(name);
+            game = game || !ObjectDB.instance ? game : ObjectDB.instance.GetItemPrefab(name);
+            return game ? game : Object.FindObjectsOfType<ZNetScene>().SelectMany(s => s.m_prefabs).FirstOrDefault(p => p && p.name == name);
+        }
+
+        // The plugin's prefabs go into the game's ZNetScene.
+        internal void Register(ZNetScene scene)
+        {
+            int added = 0;
+            foreach (GameObject prefab in Prefabs.Values.Where(p => !scene.m_namedPrefabs.ContainsKey(p.name.GetStableHashCode())))
+            {
+                scene.m_prefabs.Add(prefab);
+                scene.m_namedPrefabs[prefab.name.GetStableHashCode()] = prefab;
+                added++;
+            }
+            Logger.LogInfo("Added " + added + " prefabs to ZNetScene");
+        }
+
+        internal static void InvokeOnVanillaPrefabsAvailable()
+        {
+            Main.SafeInvoke(OnVanillaPrefabsAvailable, nameof(OnVanillaPrefabsAvailable));
+        }
+
+        internal static void InvokeOnPrefabsRegistered()
+        {
+            Main.SafeInvoke(OnPrefabsRegistered, nameof(OnPrefabsRegistered));
+        }
+
+        internal static void Reset()
+        {
+            OnVanillaPrefabsAvailable = null;
+            OnPrefabsRegistered = null;
+            Object.Destroy(s_instance?.m_container);
+            s_instance = null;
         }
 
         // A copy of the prefab of that base name under the new name, kept inactive as a prefab (not yet added).
@@ -144,6 +179,58 @@ namespace Jotunn.Managers
             ItemConversions.Add(conversion);
             return true;
         }
+
+        // The plugin's items, recipes (their names resolved to the game's prefabs), status effects, fermenter
+        // conversions and pieces go into the game's ObjectDB and prefabs; what is there already stays as it is.
+        internal void Register(ObjectDB db)
+        {
+            int items = 0, recipes = 0, effects = 0, conversions = 0;
+            foreach (CustomItem item in Items.Where(i => !db.GetItemPrefab(i.ItemPrefab.name)))
+            {
+                db.m_items.Add(item.ItemPrefab);
+                items++;
+            }
+            foreach (CustomRecipe custom in Recipes.Where(r => !db.m_recipes.Exists(o => o.name == r.Config.Name)))
+            {
+                if (custom.Resolve())
+                {
+                    db.m_recipes.Add(custom.Recipe);
+                    recipes++;
+                }
+            }
+            foreach (StatusEffect se in StatusEffects.Select(s => s.StatusEffect).Where(s => !db.GetStatusEffect(s.NameHash())))
+            {
+                db.m_StatusEffects.Add(se);
+                effects++;
+            }
+            Fermenter fermenter = PrefabManager.Instance.GetPrefab("fermenter")?.GetComponent<Fermenter>();
+            foreach (FermenterConversionConfig config in ItemConversions.Select(c => c.Config))
+            {
+                ItemDrop from = Names.Item(config.FromItem), to = Names.Item(config.ToItem);
+                if (!fermenter || !from || !to)
+                {
+                    Logger.LogWarning("Item conversion " + config.FromItem + " -> " + config.ToItem + " not added: the fermenter or an item is missing");
+                }
+                else if (!fermenter.m_conversion.Exists(c => c.m_from == from))
+                {
+                    fermenter.m_conversion.Add(new Fermenter.ItemConversion { m_from = from, m_to = to, m_producedItems = config.ProducedItems });
+                    conversions++;
+                }
+            }
+            Logger.LogInfo("Added " + items + " items, " + recipes + " recipes, " + effects + " status effects, " + conversions + " item conversions to ObjectDB");
+            PieceManager.Instance.Register(db);
+        }
+
+        internal static void InvokeOnItemsRegistered()
+        {
+            Main.SafeInvoke(OnItemsRegistered, nameof(OnItemsRegistered));
+        }
+
+        internal static void Reset()
+        {
+            OnItemsRegistered = null;
+            s_instance = null;
+        }
     }
 
     public class PieceManager
@@ -169,6 +256,48 @@ namespace Jotunn.Managers
             Pieces.Add(piece);
             return true;
         }
+
+        // Jotunn's names of the piece tables, for the tables' prefabs.
+        private static readonly Dictionary<string, string> s_tableAliases = new Dictionary<string, string>
+        {
+            { "Hammer", "_HammerPieceTable" },
+            { "Cultivator", "_CultivatorPieceTable" },
+            { "Hoe", "_HoePieceTable" },
+        };
+
+        // The pieces, with their requirements resolved, go into the piece tables of the game's tools.
+        internal void Register(ObjectDB db)
+        {
+            var tables = new Dictionary<string, PieceTable>();
+            foreach (PieceTable table in db.m_items.Select(i => i.GetComponent<ItemDrop>()?.m_itemData.m_shared.m_buildPieces).Where(t => t))
+            {
+                tables[table.name] = table;
+            }
+            int added = 0;
+            foreach (CustomPiece piece in Pieces)
+            {
+                string name = piece.Config.PieceTable ?? "";
+                tables.TryGetValue(s_tableAliases.TryGetValue(name, out string alias) ? alias : name, out PieceTable table);
+                Piece.Requirement[] resources = Names.Requirements(piece.Config.Requirements, out string missing);
+                if (!table || resources == null)
+                {
+                    Logger.LogWarning("Piece " + piece.PiecePrefab.name + " not added: there is no " + (table ? missing : "piece table " + name));
+                    continue;
+                }
+                piece.Piece.m_resources = resources;
+                if (!table.m_pieces.Contains(piece.PiecePrefab))
+                {
+                    table.m_pieces.Add(piece.PiecePrefab);
+                    added++;
+                }
+            }
+            Logger.LogInfo("Added " + added + " pieces to piece tables");
+        }
+
+        internal static void Reset()
+        {
+            s_instance = null;
+        }
     }
 
     public class ZoneManager
@@ -188,6 +317,51 @@ namespace Jotunn.Managers
             }
             Vegetations.Add(vegetation);
             return true;
+        }
+
+        // The plants and trees go into the vegetation that the world generator spreads.
+        internal void Register(ZoneSystem zoneSystem)
+        {
+            foreach (GameObject prefab in Vegetations.Select(v => v.Prefab).Where(p => !zoneSystem.m_vegetation.Exists(v => v.m_prefab == p)))
+            {
+                zoneSystem.m_vegetation.Add(new ZoneVegetation { m_name = prefab.name, m_prefab = prefab, m_enable = true });
+            }
+        }
+
+        internal static void Reset()
+        {
+            s_instance = null;
+        }
+    }
+
+    // The configs name the game's prefabs; Jotunn resolves the names when the game has loaded them.
+    internal static class Names
+    {
+        public static ItemDrop Item(string name)
+        {
+            GameObject prefab = string.IsNullOrEmpty(name) ? null : PrefabManager.Instance.GetPrefab(name);
+            return prefab ? prefab.GetComponent<ItemDrop>() : null;
+        }
+
+        // Null where an item is missing (its name in missing).
+        public static Piece.Requirement[] Requirements(RequirementConfig[] configs, out string missing)
+        {
+            missing = configs.Select(r => r.Item).FirstOrDefault(n => !Item(n));
+            return missing != null ? null : configs.Select(r => new Piece.Requirement
+            {
+                m_resItem = Item(r.Item),
+                m_amount = r.Amount,
+                m_amountPerLevel = r.AmountPerLevel,
+                m_recover = r.Recover
+            }).ToArray();
+        }
+
+        // No station for no name; false where the named one is missing.
+        public static bool Station(string name, out CraftingStation station)
+        {
+            GameObject prefab = string.IsNullOrEmpty(name) ? null : PrefabManager.Instance.GetPrefab(name);
+            station = prefab ? prefab.GetComponent<CraftingStation>() : null;
+            return string.IsNullOrEmpty(name) || station;
         }
     }
 }

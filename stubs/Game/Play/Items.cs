@@ -65,6 +65,7 @@ public partial class ItemDrop : MonoBehaviour
             public Attack m_secondaryAttack = new Attack();
             public StatusEffect m_attackStatusEffect;
             public StatusEffect m_consumeStatusEffect;
+            public PieceTable m_buildPieces;
         }
 
         public bool IsEquipable()

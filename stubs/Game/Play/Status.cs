@@ -124,6 +124,14 @@ public partial class ObjectDB : MonoBehaviour
         instance = this;
     }
 
+    // The main menu's ObjectDB takes the lists of the game's ObjectDB prefab.
+    public void CopyOtherDB(ObjectDB other)
+    {
+        m_items = other.m_items;
+        m_recipes = other.m_recipes;
+        m_StatusEffects = other.m_StatusEffects;
+    }
+
     public GameObject GetItemPrefab(string name)
     {
         return m_items.Find(item => item != null && item.name == name);

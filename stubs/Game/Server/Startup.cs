@@ -10,13 +10,22 @@ public partial class FejdStartup : MonoBehaviour
     public int m_minimumPasswordLength = 5;
     public ServerJoinData m_queuedJoinServer;
     public ServerJoinData m_joinServer;
+    public GameObject m_objectDBPrefab;
 
     public static FejdStartup instance => s_instance;
 
     private void Awake()
     {
         s_instance = this;
+        SetupObjectDB();
         ZSteamMatchmaking.Initialize();
+    }
+
+    // The menu's ObjectDB: a new one that copies the game's ObjectDB prefab.
+    private void SetupObjectDB()
+    {
+        ObjectDB db = gameObject.AddComponent<ObjectDB>();
+        db.CopyOtherDB(m_objectDBPrefab.GetComponent<ObjectDB>());
     }
 
     public void Start()

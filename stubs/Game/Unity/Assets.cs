@@ -6,17 +6,19 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    // The stand-in's bundle file is plain text, one asset name a line (the art itself is not at hand).
-    // LoadAsset<T> gives a blank asset of the asked kind under that name, the same one each time.
+    // The stand-in's bundle file is plain text, one asset name a line (the art itself is not at hand), and after
+    // the name of a GameObject the game's components it has and an item's type (e.g. `Bandage ItemDrop Consumable`).
+    // LoadAsset<T> gives a blank asset of the asked kind under that name, the same one each time; a blank item
+    // has its name and a blank icon.
     public class AssetBundle : Object
     {
-        private readonly HashSet<string> m_names;
+        private readonly Dictionary<string, string[]> m_names;
         private readonly Dictionary<string, Object> m_loaded = new Dictionary<string, Object>();
 
         private AssetBundle(string path, IEnumerable<string> names)
         {
             name = Path.GetFileName(path);
-            m_names = new HashSet<string>(names);
+            m_names = names.Select(n => n.Split((char[])null, StringSplitOptions.RemoveEmptyEntries)).ToDictionary(n => n[0], n => n.Skip(1).ToArray());
         }
 
         public static AssetBundle LoadFromFile(string path)
@@ -31,7 +33,7 @@ namespace UnityEngine
 
         public T LoadAsset<T>(string name) where T : Object
         {
-            if (!m_names.Contains(name))
+            if (!m_names.TryGetValue(name, out string[] components))
             {
                 return null;
             }
@@ -40,6 +42,19 @@ namespace UnityEngine
             {
                 asset = typeof(T) == typeof(GameObject) ? new GameObject(name, false) : (Object)Activator.CreateInstance(typeof(T), true);
                 asset.name = name;
+                foreach (string component in asset is GameObject ? components : new string[0])
+                {
+                    ItemDrop item = ((GameObject)asset).GetComponent<ItemDrop>();
+                    if (item && Enum.TryParse(component, out ItemDrop.ItemData.ItemType type))
+                    {
+                        item.m_itemData.m_shared.m_itemType = type;
+                    }
+                    else if (((GameObject)asset).AddComponent(typeof(AssetBundle).Assembly.GetType(component, true)) is ItemDrop added)
+                    {
+                        added.m_itemData.m_shared.m_name = name;
+                        added.m_itemData.m_shared.m_icons = new[] { new Sprite { name = name } };
+                    }
+                }
                 m_loaded[key] = asset;
             }
             return (T)asset;
