@@ -30,13 +30,6 @@ namespace renrozo.Tests
             ZRoutedRpc.instance.HandleRoutedRPC(Host.ServerID, "ClientSetClass", groups, recipes);
         }
 
-        private static ItemDrop.ItemData Give(Player player, string prefab)
-        {
-            ItemDrop.ItemData item = ObjectDB.instance.GetItemPrefab(prefab).GetComponent<ItemDrop>().m_itemData.Clone();
-            player.GetInventory().AddItem(item);
-            return item;
-        }
-
         private static GameObject Build(Player player, string prefab)
         {
             player.PlacePiece(ZNetScene.instance.GetPrefab(prefab).GetComponent<Piece>(), player.transform.position + Vector3.forward * 2f, Quaternion.identity);
@@ -181,7 +174,7 @@ namespace renrozo.Tests
         public void C5_PlayerActionsAreLogged()
         {
             Player player = TestHost.ClientGame("Bjorn");
-            ItemDrop.ItemData sword = Give(player, "SwordBronze");
+            ItemDrop.ItemData sword = TestHost.Give(player, "SwordBronze");
             player.EquipItem(sword);
             player.UnequipItem(sword);
             Assert.Contains(Sent("ServerModerationLog"), s => (string)s.parameters[0] == "Bjorn is unequiping an uncrafted $item_sword_bronze");
@@ -191,7 +184,7 @@ namespace renrozo.Tests
             wounded.m_ttl = 1800f;
             player.m_seman.AddStatusEffect(wounded).m_time = 200f;
             player.m_timeSinceDeath = 200f;
-            player.ConsumeItem(player.GetInventory(), Give(player, "Bandage"));
+            player.ConsumeItem(player.GetInventory(), TestHost.Give(player, "Bandage"));
             Assert.Equal(1000f, player.m_seman.GetStatusEffect("Wounded".GetStableHashCode()).m_time);
             Assert.Equal(1000f, player.m_timeSinceDeath);
 
@@ -207,7 +200,7 @@ namespace renrozo.Tests
             raft.GetComponentInChildren<ShipControlls>().Interact(player, false, false);
             raft.GetComponent<WearNTear>().Damage(new HitData { m_damage = new DamageTypes { m_blunt = 1000f } });
             Build(player, "piece_chest_wood").GetComponent<Container>().Interact(player, false, false);
-            Give(player, "CryptKey");
+            TestHost.Give(player, "CryptKey");
             Build(player, "sunken_crypt_gate").GetComponent<Door>().Interact(player, false, false);
             Assert.Equal(0, player.GetInventory().CountItems("$item_cryptkey"));
             GameObject incinerator = Build(player, "incinerator");

@@ -52,14 +52,6 @@ namespace renrozo.Tests
             return Object.Instantiate(ZNetScene.instance.GetPrefab(prefab), at, Quaternion.identity);
         }
 
-        private static ItemDrop.ItemData Give(Player player, string prefab, int stack = 1)
-        {
-            ItemDrop.ItemData item = ObjectDB.instance.GetItemPrefab(prefab).GetComponent<ItemDrop>().m_itemData.Clone();
-            item.m_stack = stack;
-            player.GetInventory().AddItem(item);
-            return item;
-        }
-
         private static HitData Hit(float damage, HitData.HitType type = HitData.HitType.EnemyHit)
         {
             var hit = new HitData { m_point = Player.m_localPlayer.transform.position + Vector3.forward * 2f, m_attacker = Player.m_localPlayer.GetZDOID(), m_hitType = type };
@@ -80,7 +72,7 @@ namespace renrozo.Tests
             Assert.Matches(@"\[<color=purple><b>.+</b></color>\] until decay\r?\nuse floam on this ward to recharge it$", ward.GetHoverText());
 
             ward.m_nview.GetZDO().Set("decaytimer", DateTime.Now.AddDays(-9.9).Ticks);
-            Assert.True(ward.UseItem(player, Give(player, "Floam", 12)));
+            Assert.True(ward.UseItem(player, TestHost.Give(player, "Floam", 12)));
             Assert.Equal(2, player.GetInventory().CountItems("Floam"));
             Assert.Equal("the ward is recharged", MessageHud.instance.m_shown.Last().text);
             Frames(100);
@@ -135,7 +127,7 @@ namespace renrozo.Tests
         {
             Player player = TestHost.ClientGame("Bjorn");
             player.transform.position = new Vector3(30f, 0f, 40f);
-            ItemDrop.ItemData armour = Give(player, "ArmorLeatherChest");
+            ItemDrop.ItemData armour = TestHost.Give(player, "ArmorLeatherChest");
             armour.m_durability = 500f;
             player.EquipItem(armour);
             player.Damage(Hit(40f));
@@ -169,7 +161,7 @@ namespace renrozo.Tests
             for (int death = 1; death <= 3; death++)
             {
                 Player.m_localPlayer.transform.position = new Vector3(death, 0f, 0f);
-                Give(Player.m_localPlayer, "Raspberry", 20);
+                TestHost.Give(Player.m_localPlayer, "Raspberry", 20);
                 Player.m_localPlayer.Damage(Hit(100f));
                 Frames(760);
                 Assert.Equal(death < 3 ? new Vector3(death, 0f, 0f) : new Vector3(4700f, 40f, -4700f), Player.m_localPlayer.transform.position);
@@ -194,7 +186,7 @@ namespace renrozo.Tests
             Assert.True(portal.Interact(player, false, false));
             Assert.Equal(("$piece_portal_tag", 50), (TextInput.instance.m_topic, TextInput.instance.m_charLimit));
             TextInput.instance.setText("server|192.0.2.7:2457");
-            Give(player, "CopperOre"); // teleports anyway
+            TestHost.Give(player, "CopperOre"); // teleports anyway
             portal.Teleport(player);
             Assert.True(Game.instance.m_shuttingDown);
             Assert.Equal(new Vector3(-2f, 0f, -2f), player.transform.position);
@@ -288,11 +280,11 @@ namespace renrozo.Tests
             Assert.False(Game.instance.m_firstSpawn);
             Assert.StartsWith("Violent storms", TextViewer.instance.m_text);
             Assert.True(player.HaveSeenTutorial("temple1"));
-            Give(player, "CopperOre");
+            TestHost.Give(player, "CopperOre");
             Assert.True(player.IsTeleportable());
-            Give(player, "SwordBronze").m_durability = 10f;
+            TestHost.Give(player, "SwordBronze").m_durability = 10f;
             Assert.False(Traverse.Create(InventoryGui.instance).Method("HaveRepairableItems").GetValue<bool>());
-            player.ConsumeItem(player.GetInventory(), Give(player, "Raspberry"));
+            player.ConsumeItem(player.GetInventory(), TestHost.Give(player, "Raspberry"));
             Assert.Equal((50f, 1f, 57f), (player.m_baseHP, player.m_hardDeathCooldown, player.GetMaxHealth()));
 
             player.SetPVP(false);

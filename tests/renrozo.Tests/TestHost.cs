@@ -28,6 +28,15 @@ namespace renrozo.Tests
             return Host.EnterGame(name);
         }
 
+        // An item of that prefab (a stack of that many) into the player's inventory.
+        public static ItemDrop.ItemData Give(Player player, string prefab, int stack = 1)
+        {
+            ItemDrop.ItemData item = ObjectDB.instance.GetItemPrefab(prefab).GetComponent<ItemDrop>().m_itemData.Clone();
+            item.m_stack = stack;
+            player.GetInventory().AddItem(item);
+            return item;
+        }
+
         private static void Boot(Action boot)
         {
             if (!Host.s_manager)
