@@ -23,9 +23,19 @@ namespace renrozo.Tests
         private readonly string m_saveDir = Utils.GetSaveDataPath();
         private readonly string m_dir = Directory.CreateTempSubdirectory("renrozo-server").FullName;
         private readonly Process m_api;
+        private readonly HarmonyLib.Harmony m_clock = new HarmonyLib.Harmony("renrozo.Tests.clock");
+        private static DateTime s_now = new DateTime(2026, 1, 1, 12, 0, 0);
+
+        // The system clock, set by the tests: noon, away from the reboot schedule, unless a test sets it.
+        private static bool Clock(ref DateTime __result)
+        {
+            __result = s_now;
+            return false;
+        }
 
         public ServerTests()
         {
+            m_clock.Patch(HarmonyLib.AccessTools.PropertyGetter(typeof(DateTime), nameof(DateTime.Now)), new HarmonyLib.HarmonyMethod(typeof(ServerTests), nameof(Clock)));
             File.Copy(Path.Combine(AppContext.BaseDirectory, "whitelist.json"), State);
             Utils.SetSaveDataPath(m_dir);
             // Another run's API replacement may hold the port a while.
@@ -47,6 +57,8 @@ namespace renrozo.Tests
 
         public void Dispose()
         {
+            m_clock.UnpatchAll(m_clock.Id);
+            s_now = new DateTime(2026, 1, 1, 12, 0, 0);
             m_api.Kill();
             m_api.WaitForExit();
             Fresh();
@@ -278,31 +290,14 @@ namespace renrozo.Tests
             Assert.True(ZNet.instance.IsAllowed("111", "Astrid"));
         }
 
-        private static DateTime s_now;
-
-        private static bool Clock(ref DateTime __result)
-        {
-            __result = s_now;
-            return false;
-        }
-
         [Fact]
         public void S8_RebootScheduleFollowsTheClock()
         {
             Start();
-            var clock = new HarmonyLib.Harmony("renrozo.Tests.clock"); // the system clock, set by the test
-            clock.Patch(HarmonyLib.AccessTools.PropertyGetter(typeof(DateTime), nameof(DateTime.Now)), new HarmonyLib.HarmonyMethod(typeof(ServerTests), nameof(Clock)));
-            try
+            foreach (int minute in new[] { 10, 0, 1, 5, 9, 10 }) // the first 05:10 is before any warning
             {
-                foreach (int minute in new[] { 10, 0, 1, 5, 9, 10 }) // the first 05:10 is before any warning
-                {
-                    s_now = new DateTime(2026, 1, 1, 5, minute, 30);
-                    Engine.RunFrame(0.02f);
-                }
-            }
-            finally
-            {
-                clock.UnpatchAll(clock.Id);
+                s_now = new DateTime(2026, 1, 1, 5, minute, 30);
+                Engine.RunFrame(0.02f);
             }
             Assert.Equal(new[] { "reboot warning", "reboot warning 2", "reboot warning 3", "rebooting now" }, Logs());
             string[] said = { " IN 10 MINUTES!", "! LOG OFF NOW!", "! ALL PLAYERS WILL BE KICKED NOW! YOU HAD 2 WARNINGS!", " NOW!" };
