@@ -134,11 +134,6 @@ public partial class Sign : MonoBehaviour, TextReceiver
         m_nview = GetComponent<ZNetView>();
     }
 
-    public string GetText()
-    {
-        return m_nview.GetZDO().GetString("text", "");
-    }
-
     public void SetText(string text)
     {
         if (!PrivateArea.CheckAccess(transform.position))

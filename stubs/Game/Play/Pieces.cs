@@ -28,7 +28,6 @@ public partial class Piece : MonoBehaviour
     public Sprite m_icon;
     public bool m_enabled = true;
     public PieceCategory m_category;
-    public CraftingStation m_craftingStation;
     public Requirement[] m_resources = new Requirement[0];
     public bool m_allowAltGroundPlacement;
     public long m_creator;

@@ -62,8 +62,6 @@ public partial class TextViewer : MonoBehaviour
 // What takes a text that the player types (a sign, a portal's tag).
 public partial interface TextReceiver
 {
-    string GetText();
-
     void SetText(string text);
 }
 

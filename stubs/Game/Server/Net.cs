@@ -326,11 +326,6 @@ public partial class ZRoutedRpc
         m_functions.Add(name, f);
     }
 
-    public void Register<T, U, V>(string name, Action<long, T, U, V> f)
-    {
-        m_functions.Add(name, f);
-    }
-
     // To the server.
     public void InvokeRoutedRPC(string methodName, params object[] parameters)
     {

@@ -198,11 +198,6 @@ public partial class ZNetView : MonoBehaviour
         return IsValid() && m_zdo.IsOwner();
     }
 
-    public void Register(string name, Action<long> f)
-    {
-        m_functions.Add(name, f);
-    }
-
     public void Register<T>(string name, Action<long, T> f)
     {
         m_functions.Add(name, f);

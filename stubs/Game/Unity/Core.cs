@@ -144,9 +144,7 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Max(float a, float b) => Math.Max(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Min(float a, float b) => Math.Min(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
         public static float Clamp(float value, float min, float max) => Math.Max(min, Math.Min(max, value));
     }
 
@@ -155,7 +153,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float fixedDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float timeScale { get; set; } = 1f;
     }
 
     public static class Debug
@@ -168,8 +165,6 @@ namespace UnityEngine
 
     public static class Application
     {
-        public static string version => "0.217.46";
-
         // As in Unity: the quit takes effect after the current frame; the host ends then.
         public static void Quit()
         {
@@ -180,8 +175,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal Task m_task;
-
-        public bool isDone => m_task == null || m_task.IsCompleted;
 
         internal void Wait()
         {

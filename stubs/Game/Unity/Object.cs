@@ -51,11 +51,6 @@ namespace UnityEngine
             return base.GetHashCode();
         }
 
-        public int GetInstanceID()
-        {
-            return GetHashCode();
-        }
-
         public override string ToString()
         {
             return name;
@@ -111,15 +106,6 @@ namespace UnityEngine
                 }
             }
             obj.m_destroyed = true;
-        }
-
-        public static void DestroyImmediate(Object obj)
-        {
-            Destroy(obj);
-        }
-
-        public static void DontDestroyOnLoad(Object obj)
-        {
         }
 
         public static T FindObjectOfType<T>() where T : Object
@@ -252,11 +238,6 @@ namespace UnityEngine
             }
             return value;
         }
-
-        internal void MarkDestroyed()
-        {
-            m_destroyed = true;
-        }
     }
 
     public class ScriptableObject : Object
@@ -276,10 +257,6 @@ namespace UnityEngine
 
         public int layer;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, true)
         {
         }
@@ -296,8 +273,6 @@ namespace UnityEngine
                 Engine.s_objects.Add(this);
             }
         }
-
-        public GameObject gameObject => this;
 
         public Transform transform => m_transform;
 
@@ -423,26 +398,9 @@ namespace UnityEngine
             }
         }
 
-        public string tag { get; set; } = "";
-
         public T GetComponent<T>()
         {
             return m_gameObject.GetComponent<T>();
-        }
-
-        public Component GetComponent(Type type)
-        {
-            return m_gameObject.GetComponent(type);
-        }
-
-        public bool TryGetComponent<T>(out T component)
-        {
-            return m_gameObject.TryGetComponent(out component);
-        }
-
-        public T[] GetComponents<T>()
-        {
-            return m_gameObject.GetComponents<T>();
         }
 
         public T GetComponentInChildren<T>()
@@ -476,13 +434,6 @@ namespace UnityEngine
     {
     }
 
-    public class WaitForSeconds : YieldInstruction
-    {
-        public WaitForSeconds(float seconds)
-        {
-        }
-    }
-
     public class MonoBehaviour : Behaviour
     {
         private bool m_awake;
@@ -513,19 +464,9 @@ namespace UnityEngine
         {
         }
 
-        public void Invoke(string methodName, float time)
-        {
-            InvokeRepeating(methodName, time, -1f);
-        }
-
         public void InvokeRepeating(string methodName, float time, float repeatRate)
         {
             Engine.s_invokes.Add(new Engine.Invocation { m_target = this, m_method = methodName, m_next = Time.time + time, m_rate = repeatRate });
-        }
-
-        public void CancelInvoke()
-        {
-            Engine.s_invokes.RemoveAll(i => i.m_target == this);
         }
     }
 
