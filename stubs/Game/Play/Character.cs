@@ -19,7 +19,7 @@ public partial class Character : MonoBehaviour
     {
         m_nview = GetComponent<ZNetView>();
         m_zanim = GetComponent<ZSyncAnimation>();
-        m_seman = new SEMan(this);
+        m_seman = new SEMan();
     }
 
     public virtual bool IsPlayer()

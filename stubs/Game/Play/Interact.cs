@@ -302,11 +302,9 @@ public partial class Trader : MonoBehaviour
 public partial class Fish : MonoBehaviour
 {
     public float m_baseHookChance = 0.5f;
-    public Vector3 m_spawnPoint;
 
     private void Start()
     {
-        m_spawnPoint = transform.position;
     }
 
     public bool Interact(Humanoid character, bool repeat, bool alt)
@@ -330,10 +328,8 @@ public partial class Fish : MonoBehaviour
 public partial class FishingFloat : MonoBehaviour
 {
     public float m_range = 10f;
-    public ZNetView m_nview;
 
     private void Awake()
     {
-        m_nview = GetComponent<ZNetView>();
     }
 }

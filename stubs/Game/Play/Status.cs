@@ -11,7 +11,6 @@ public partial class StatusEffect : ScriptableObject
     public float m_cooldown;
     public float m_repeatInterval;
     public float m_time;
-    public Character m_character;
 
     public int NameHash()
     {
@@ -49,12 +48,6 @@ public partial class SE_Stats : StatusEffect
 public partial class SEMan
 {
     public readonly List<StatusEffect> m_statusEffects = new List<StatusEffect>();
-    public Character m_character;
-
-    public SEMan(Character character)
-    {
-        m_character = character;
-    }
 
     public StatusEffect GetStatusEffect(int nameHash)
     {
@@ -80,7 +73,6 @@ public partial class SEMan
         }
         se = Object.Instantiate(statusEffect);
         se.name = statusEffect.name;
-        se.m_character = m_character;
         m_statusEffects.Add(se);
         return se;
     }
