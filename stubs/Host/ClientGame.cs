@@ -384,7 +384,7 @@ namespace RenrozoHost
         }
     }
 
-    // The connection to the server that the host plays.
+    // A connection that the host plays: the client's to the server, or a client's to the dedicated server.
     public partial class HostSocket : ISocket
     {
         private readonly string m_host;

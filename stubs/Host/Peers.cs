@@ -33,7 +33,7 @@ namespace RenrozoHost
         // A client connects with its steam id (the socket's host name) and sends its peer info.
         public static ZNetPeer Connect(string steamId, string name, string version)
         {
-            var peer = new ZNetPeer(new Socket(steamId));
+            var peer = new ZNetPeer(new HostSocket(steamId));
             ZNet.instance.OnNewConnection(peer);
             var pkg = new ZPackage();
             pkg.Write((long)new System.Random().Next(1, int.MaxValue));
@@ -116,27 +116,6 @@ namespace RenrozoHost
                     return "[" + string.Join(", ", list.Cast<object>()) + "]";
                 default:
                     return a.ToString();
-            }
-        }
-
-        private class Socket : ISocket
-        {
-            private readonly string m_hostName;
-
-            public Socket(string hostName)
-            {
-                m_hostName = hostName;
-            }
-
-            public string GetHostName()
-            {
-                return m_hostName;
-            }
-
-            public void GetConnectionQuality(out float localQuality, out float remoteQuality, out int ping, out float outByteSec, out float inByteSec)
-            {
-                localQuality = remoteQuality = outByteSec = inByteSec = 0f;
-                ping = 0;
             }
         }
     }
