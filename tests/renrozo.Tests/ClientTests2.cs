@@ -204,7 +204,7 @@ namespace renrozo.Tests
         [Theory]
         [InlineData("server|192.0.2.7", "192.0.2.7:2456")]
         [InlineData("server|192.0.2.7:2458", "192.0.2.7:2458")]
-        [InlineData("server|192.0.2.7:x", "192.0.2.7:0")] // no number: port 0, not 2456
+        [InlineData("server|fjord.example:abc", "fjord.example:2456")] // no number: the default port
         [InlineData("myserver|192.0.2.7|b", "192.0.2.7:2456")]
         [InlineData("server", "")]
         public void PortalTag(string tag, string join)

@@ -114,7 +114,7 @@ namespace renrozo.Patches
 
                                 if (sp.Length > 1)
                                 {
-                                    int.TryParse(sp[1], out hostport);
+                                    hostport = int.TryParse(sp[1], out int port) ? port : hostport;
                                 }
 
                                 servertojoin = hostname + ":" + hostport.ToString();
