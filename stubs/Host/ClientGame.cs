@@ -76,7 +76,6 @@ namespace RenrozoHost
         private static void AddClientPrefabs()
         {
             GameObject sword = Item("SwordBronze", "$item_sword_bronze", ItemDrop.ItemData.ItemType.OneHandedWeapon);
-            Item("Raspberry", "$item_raspberries", ItemDrop.ItemData.ItemType.Consumable).GetComponent<ItemDrop>().m_itemData.m_shared.m_food = 7f;
             Item("Bandage", "Bandage", ItemDrop.ItemData.ItemType.Consumable);
             GameObject key = Item("CryptKey", "$item_cryptkey", ItemDrop.ItemData.ItemType.Utility);
             GameObject bronze = Item("Bronze", "$item_bronze", ItemDrop.ItemData.ItemType.Material);

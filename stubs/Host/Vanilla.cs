@@ -52,9 +52,10 @@ namespace RenrozoHost
             }
         }
 
-        // vanilla.json: "items" names plain items (an ItemDrop each); "prefabs" (the ZNetScene's), "assets" (other
-        // prefabs) and "statusEffects" give each name its components (or its status effect's type) and their
-        // fields; a field path may be dotted; a prefab, component or status effect is given by its name.
+        // vanilla.json: "items" names plain items (an ItemDrop each, named "$item_" and its name in lower case);
+        // "prefabs" (the ZNetScene's), "assets" (other prefabs) and "statusEffects" give each name its components
+        // (or its status effect's type) and their fields; a field path may be dotted; a prefab, component or status
+        // effect is given by its name.
         private static void LoadVanilla()
         {
             if (s_vanilla != null)
@@ -66,7 +67,7 @@ namespace RenrozoHost
             foreach (string name in data.GetProperty("items").GetString().Split(' '))
             {
                 GameObject item = Engine.CreatePrefab(name);
-                item.AddComponent<ItemDrop>();
+                item.AddComponent<ItemDrop>().m_itemData.m_shared.m_name = "$item_" + name.ToLowerInvariant();
                 s_vanilla[name] = item;
             }
             var entries = new List<JsonProperty>();

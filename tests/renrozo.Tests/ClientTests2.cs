@@ -285,7 +285,7 @@ namespace renrozo.Tests
             TestHost.Give(player, "SwordBronze").m_durability = 10f;
             Assert.False(Traverse.Create(InventoryGui.instance).Method("HaveRepairableItems").GetValue<bool>());
             player.ConsumeItem(player.GetInventory(), TestHost.Give(player, "Raspberry"));
-            Assert.Equal((50f, 1f, 57f), (player.m_baseHP, player.m_hardDeathCooldown, player.GetMaxHealth()));
+            Assert.Equal((50f, 1f, 58f), (player.m_baseHP, player.m_hardDeathCooldown, player.GetMaxHealth()));
 
             player.SetPVP(false);
             player.m_seman.AddStatusEffect("Poozy".GetStableHashCode());

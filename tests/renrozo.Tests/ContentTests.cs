@@ -62,10 +62,12 @@ namespace renrozo.Tests
             Assert.Same(Prefab<ItemDrop>("FishSoup").gameObject, ObjectDB.instance.GetItemPrefab("FishSoup"));
         }
 
+        // The plugin's pieces as the game holds them, and built by a player: one from its bundle, one cloned from
+        // the game's.
         [Fact]
         public void PiecesPrefabsAndVegetation()
         {
-            TestHost.Server();
+            Player player = TestHost.ClientGame("Bjorn");
             PieceTable hammer = Item("Hammer").m_buildPieces;
             Piece ward = hammer.m_pieces.Select(p => p.GetComponent<Piece>()).Single(p => p.m_name == "WardAdmin");
             Assert.Equal(("renrozo_ward_admin", "SwordCheat 1", false), (ward.name, Resources(ward.m_resources), ward.m_resources[0].m_recover));
@@ -80,6 +82,11 @@ namespace renrozo.Tests
             Projectile bone = Prefab<Projectile>("bone_staff_projectile");
             Assert.Equal(new[] { "vfx_blob_hit", "sfx_bonepile_destroyed" }, bone.m_hitEffects.m_effectPrefabs.Select(e => e.m_prefab.name));
             Assert.Same(bone.gameObject, Item("LesserBoneStaff").m_attack.m_attackProjectile);
+            foreach (string name in new[] { "ward_floam", "Kurve" })
+            {
+                Assert.True(player.PlacePiece(Prefab<Piece>(name), Vector3.forward * 4f, Quaternion.identity));
+                Assert.Contains(ZNetScene.instance.m_instances.Values, v => v.name == name + "(Clone)" && v.GetComponent<Piece>().m_creator == player.GetPlayerID());
+            }
         }
 
         [Fact]
@@ -105,7 +112,7 @@ namespace renrozo.Tests
             Assert.Equal((3f, 3f, 5f), (Item("Wood").m_weight, Item("RoundLog").m_weight, Item("Stone").m_weight));
             ItemDrop.ItemData.SharedData sword = Item("SwordBronze");
             Assert.Equal((30f, 2.4f, 1000f, false), (sword.m_secondaryAttack.m_attackStamina, sword.m_secondaryAttack.m_damageMultiplier, sword.m_maxDurability, sword.m_canBeReparied));
-            Assert.Equal((1000f, 3f), (Item("Hammer").m_maxDurability, Item("ArmorLeatherChest").m_equipDuration));
+            Assert.Equal((1000f, 3f, 3f), (Item("Hammer").m_maxDurability, Item("ArmorLeatherChest").m_equipDuration, Item("TrollHoodBlack").m_equipDuration));
             Assert.Equal((5000f, 500f), (Item("ArmorLeatherChest").m_maxDurability, Item("renrozo-woodshield").m_maxDurability));
             Assert.False(Prefab<Projectile>("spear_flint_projectile").m_respawnItemOnHit);
             Assert.Equal((7f, 26f), (Item("Blueberries").m_food, Item("Blueberries").m_foodStamina));
