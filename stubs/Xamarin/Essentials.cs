@@ -1,5 +1,6 @@
 // Stands in for Xamarin.Essentials: Browser.OpenAsync and MainThread. The phone's browser here records and prints
 // the address that it is asked to open; like a phone with no app for other schemes, it opens http and https only.
+// It comes to the front after the phone's line during which it was opened (Phone).
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

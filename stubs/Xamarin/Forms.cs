@@ -78,14 +78,17 @@ namespace Xamarin.Forms
         internal void SendStart() => OnStart();
 
         internal void SendSleep() => OnSleep();
+
+        internal void SendResume() => OnResume();
     }
 
     public class Page : VisualElement
     {
+        // Done when the user taps the alert's button (Phone: the next line).
         public Task DisplayAlert(string title, string message, string cancel)
         {
             Phone.Output.WriteLine("alert: " + title + ": " + message + " [" + cancel + "]");
-            return Task.CompletedTask;
+            return Phone.OpenAlert(cancel);
         }
     }
 

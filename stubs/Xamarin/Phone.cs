@@ -2,12 +2,16 @@
 // LoadApplication), its screen and its camera. The platform runs the App: it shows the current page as text
 // (labels, entries, buttons) and takes a line at a time: a picture file's path is what the camera sees, a
 // button's text taps that button, "end" (or the end of the input) ends. Alerts and the browser print here too.
+// An alert stays over the page until the next line (whatever it says) taps its button. The browser comes to the
+// front after the line during which it was opened (the app sleeps); the user is back in the app before the next
+// line (the app resumes).
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
 using StbImageSharp;
+using Xamarin.Essentials;
 using ZXing;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
@@ -18,6 +22,8 @@ namespace Xamarin.Forms.Platform
     {
         static TaskCompletionSource<Result> camera;
         static MobileBarcodeScanningOptions cameraOptions;
+        static TaskCompletionSource<bool> alert;
+        static string alertButton;
 
         public static TextReader Input { get; set; } = Console.In;
         public static TextWriter Output { get; set; } = Console.Out;
@@ -33,13 +39,22 @@ namespace Xamarin.Forms.Platform
             {
                 if (line.Length == 0)
                     continue;
-                if (File.Exists(line))
+                int opened = Browser.Opened.Count;
+                if (alert != null)
+                    CloseAlert();
+                else if (File.Exists(line))
                     See(application.MainPage, line);
                 else
                     Tap(application.MainPage, line);
+                if (Browser.Opened.Count > opened)
+                {
+                    application.SendSleep();
+                    application.SendResume();
+                }
                 Show(application.MainPage);
             }
             CloseCamera(null);
+            alert = null;
             application.SendSleep();
         }
 
@@ -57,12 +72,26 @@ namespace Xamarin.Forms.Platform
             open?.SetResult(result);
         }
 
+        internal static Task OpenAlert(string button)
+        {
+            alertButton = button;
+            alert = new TaskCompletionSource<bool>();
+            return alert.Task;
+        }
+
+        static void CloseAlert()
+        {
+            TaskCompletionSource<bool> open = alert;
+            alert = null;
+            open.SetResult(true);
+        }
+
         static void See(Page page, string picture)
         {
             ZXingScannerPage scanner = page as ZXingScannerPage;
-            if (camera == null && scanner == null)
+            if (camera == null && scanner?.IsScanning != true)
             {
-                Output.WriteLine("camera: not open");
+                Output.WriteLine(scanner == null ? "camera: not open" : "camera: not scanning");
                 return;
             }
             ImageResult image = ImageResult.FromMemory(File.ReadAllBytes(picture), ColorComponents.RedGreenBlueAlpha);
@@ -71,10 +100,13 @@ namespace Xamarin.Forms.Platform
             Output.WriteLine(result == null ? "camera: no code in " + picture : "camera: " + result.Text);
             if (result == null)
                 return;
+            // The scanner page's camera keeps seeing the code for a moment: on three frames in a row, each of which
+            // raises the result while the page still scans.
             if (camera != null)
                 CloseCamera(result);
             else
-                scanner.RaiseScanResult(result);
+                for (int frame = 0; frame < 3 && scanner.IsScanning; frame++)
+                    scanner.RaiseScanResult(result);
         }
 
         static void Tap(Page page, string text)
@@ -88,6 +120,12 @@ namespace Xamarin.Forms.Platform
 
         static void Show(Page page)
         {
+            if (alert != null)
+            {
+                Output.WriteLine("-- alert --");
+                Output.WriteLine("button: " + alertButton);
+                return;
+            }
             if (camera != null)
             {
                 Output.WriteLine("-- camera (MobileBarcodeScanner) --");

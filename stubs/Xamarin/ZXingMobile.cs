@@ -26,7 +26,7 @@ namespace ZXing.Net.Mobile.Forms
 {
     public delegate void ScanResultDelegate(Result result);
 
-    // Scans while it is shown: each picture that the camera sees with a code in it raises OnScanResult.
+    // Scans while it is shown and IsScanning: each frame that the camera sees with a code in it raises OnScanResult.
     public class ZXingScannerPage : ContentPage
     {
         public ZXingScannerPage(MobileBarcodeScanningOptions options = null, View customOverlay = null)
@@ -36,6 +36,9 @@ namespace ZXing.Net.Mobile.Forms
         }
 
         public MobileBarcodeScanningOptions Options { get; }
+
+        // The page starts scanning when it appears, here as soon as it is made: the app shows each one it makes.
+        public bool IsScanning { get; set; } = true;
 
         public event ScanResultDelegate OnScanResult;
 

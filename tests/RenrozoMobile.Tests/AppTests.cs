@@ -43,6 +43,8 @@ namespace RenrozoMobile.Tests
             return "browser: " + host + "/MainMenu/ReadQR?Param=" + request + "^" + device + "^" + store + "^" + register;
         }
 
+        static int Count(string output, string text) => output.Split(text).Length - 1;
+
         // A QR code picture (24-bit BMP) of the text.
         string Picture(string text)
         {
@@ -80,12 +82,15 @@ namespace RenrozoMobile.Tests
             Assert.Contains("Visual Retail Plus", output);
         }
 
+        // Each login code opens the browser once, though the camera sees it on several frames; back from the
+        // browser, the scanner scans again.
         [Fact]
         public void A2_LoginCodeOpensReadQRLogin()
         {
-            string output = Start(Picture(@"http://localhost:5000/QRCodes\12_3"));
+            string login = Picture(@"http://localhost:5000/QRCodes\12_3");
+            string output = Start(login, login);
 
-            Assert.Contains(ReadQR("http://localhost:5000/QRCodes", "login"), output);
+            Assert.Equal(2, Count(output, ReadQR("http://localhost:5000/QRCodes", "login")));
         }
 
         [Fact]
@@ -108,13 +113,30 @@ namespace RenrozoMobile.Tests
             Assert.Contains(ReadQR("http://localhost:5000/QRCodes", "login"), output);
         }
 
+        // Once the alert's OK is tapped, the scanner scans the next code.
         [Fact]
         public void A5_AnAddressThatCannotBeOpenedShowsTheErrorAlert()
         {
-            string output = Start(Picture(@"QRCodes\12_3"));
+            string output = Start(Picture(@"QRCodes\12_3"), "OK", Picture(@"http://h/QRCodes\12_3"));
 
             Assert.Contains("alert: Error: Invalid URI", output);
-            Assert.DoesNotContain("browser:", output);
+            Assert.Equal(1, Count(output, "browser:"));
+            Assert.Contains(ReadQR("http://h/QRCodes", "login"), output);
+        }
+
+        // Codes without a backslash or an underscore: ignored, and the scanner still scans a good code after them.
+        [Theory]
+        [InlineData("http://h/QRCodes/12_3")]
+        [InlineData(@"http://h/QRCodes\12")]
+        [InlineData("http://h/QRCodes/punch?12")]
+        public void A6_ScannerPageIgnoresMalformedCodes(string text)
+        {
+            string output = Start(Picture(text), Picture(@"http://h/QRCodes\12_3"));
+
+            Assert.DoesNotContain("alert:", output);
+            Assert.Equal(1, Count(output, "browser:"));
+            Assert.Contains(ReadQR("http://h/QRCodes", "login"), output);
+            Assert.IsType<ZXingScannerPage>(Application.Current.MainPage);
         }
 
         // MainPage's parsing rules, with a scanner that gives this text.

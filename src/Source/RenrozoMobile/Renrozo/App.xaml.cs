@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace Renrozo
 {
@@ -24,6 +25,9 @@ namespace Renrozo
         protected override void OnResume()
         {
             // Handle when your app resumes
+            // The scanner page stops once it has read a code: it scans again.
+            if (MainPage is ZXingScannerPage scanPage)
+                scanPage.IsScanning = true;
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using Renrozo.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using ZXing.Net.Mobile.Forms;
 
 namespace Renrozo
 {
@@ -40,6 +41,8 @@ namespace Renrozo
             catch(Exception ex)
             {
                 await App.Current.MainPage.DisplayAlert("Error", ex.Message, "OK");
+                if (App.Current.MainPage is ZXingScannerPage scanPage)
+                    scanPage.IsScanning = true;
             }
         }
     }

@@ -75,6 +75,8 @@ namespace Renrozo
                 {
                     //Login QR scan
                     iPosition = sQRValue.IndexOf("\\");
+                    if (iPosition < 0)
+                        return;
                     Util.LocalhostURL = sQRValue.Substring(0, iPosition); //http://localhost:xxxx/QRCodeSampleApplication/QRCodes
 
                 }
@@ -84,10 +86,13 @@ namespace Renrozo
                 if (Param.Length > 0)
                 {
                     string[] objparam = Param.Split('_');
+                    if (objparam.Length < 2)
+                        return;
                     sStoreNo = objparam[0];
                     sCashRegisterNo = objparam[1];
                 }
 
+                scanPage.IsScanning = false;
                 if (sQRValue.Contains("/punch?"))
                 { 
                     MainThread.BeginInvokeOnMainThread(() =>
@@ -98,7 +103,10 @@ namespace Renrozo
                 }
                 else
                 {
-                    Util.Open_QR_URL(QR_URL_Request.LOGIN, sStoreNo, sCashRegisterNo);
+                    MainThread.BeginInvokeOnMainThread(() =>
+                    {
+                        Util.Open_QR_URL(QR_URL_Request.LOGIN, sStoreNo, sCashRegisterNo);
+                    });
                 }
             };
 
