@@ -60,7 +60,10 @@ namespace renrozo
 
                 yield return request.SendWebRequest();
 
-                ZLog.Log("api whitelist sent " + charName + " " + steamid);
+                if (request.result == UnityWebRequest.Result.Success)
+                    ZLog.Log("api whitelist sent " + charName + " " + steamid);
+                else
+                    ZLog.LogError("error in whitelist auth request");
             }
         }
 
@@ -87,6 +90,7 @@ namespace renrozo
             }
             else
                 ZLog.LogError("error in whitelist request");
+            request.Dispose();
         }
 
         public static IEnumerator ServerGetGroups()
@@ -112,6 +116,7 @@ namespace renrozo
             }
             else
                 ZLog.LogError("error in groups request");
+            request.Dispose();
         }
 
         public static IEnumerator ServerGetRecipes()
@@ -126,6 +131,7 @@ namespace renrozo
             }
             else
                 ZLog.LogError("error in recipes request");
+            request.Dispose();
         }
     }
 }

@@ -333,7 +333,7 @@ namespace renrozo.Patches
                 bool flag = @long != 123L;
                 if (flag)
                 {
-                    DateTime dateTime = new DateTime(@long);
+                    DateTime dateTime = new DateTime(@long, DateTimeKind.Local);
                     dateTime = dateTime.AddDays(10.0);
                     DateTime dateTime2 = dateTime.ToLocalTime();
                     __result = string.Concat(new string[]
@@ -365,7 +365,7 @@ namespace renrozo.Patches
                         if (num >= 10)
                         {
                             user.Message(MessageHud.MessageType.Center, "the ward is recharged");
-                            inventory.RemoveItem(item, 10);
+                            inventory.RemoveItem(item.m_shared.m_name, 10);
                             __instance.m_nview.GetZDO().Set("decaytimer", DateTime.Now.Ticks);
                         }
                     }
@@ -433,7 +433,7 @@ namespace renrozo.Patches
             private static void Postfix(long playerID, ref bool __result)
             {
                 Player player = Player.GetPlayer(playerID);
-                if (ClientPatches.isAdmin(player.GetPlayerName()))
+                if (player != null && ClientPatches.isAdmin(player.GetPlayerName()))
                 {
                     __result = true;
                 }
@@ -574,6 +574,7 @@ namespace renrozo.Patches
                 Process process = Process.Start(processStartInfo);
                 string text = process.StandardOutput.ReadToEnd().ToLowerInvariant();
                 process.WaitForExit();
+                process.Dispose();
                 if (text.Contains("cheatengine") || text.Contains("wemod"))
                 {
                     ClientPatches.SendModerationLog(Game.instance.m_playerProfile.m_playerName, "", "CHEAT PROGRAM", "", "");
@@ -1456,11 +1457,14 @@ namespace renrozo.Patches
                     List<Player> playerList = new List<Player>();
                     Player.GetPlayersInRange(__instance.transform.position, 30f, playerList);
                     SendModerationLog(String.Join(",", playerList.Select(p => p.GetPlayerName())), __instance.gameObject.name, "piece destroyed", __instance.m_nview.GetZDO().GetString("creatorName", ""), data);
-                    ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", new object[]
-                        {
-                            ((string) __instance.m_nview.GetZDO().GetString("creatorName", "")),
-                            false
-                        });
+                    if (__instance.m_name == "Ward")
+                    {
+                        ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", new object[]
+                            {
+                                ((string) __instance.m_nview.GetZDO().GetString("creatorName", "")),
+                                false
+                            });
+                    }
                 }
             }
         }
@@ -1607,11 +1611,11 @@ namespace renrozo.Patches
                 if (ClientPatches.deathpoint == ClientPatches.lumbyspawn)
                 {
                     List<ItemDrop.ItemData> allItems = __instance.m_inventory.GetAllItems();
+                    System.Random rnd = new System.Random();
                     foreach (ItemDrop.ItemData itemData in allItems)
                     {
                         if (itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Consumable)
                         {
-                            System.Random rnd = new System.Random();
                             if (!(rnd.Next(1, 10) < 6))
                             {
                                 itemData.m_stack = 1;
@@ -1803,7 +1807,7 @@ namespace renrozo.Patches
         {
             private static void Postfix(ref Humanoid player, ref Door __instance, ref bool __result)
             {
-                if (__result)
+                if (__result && __instance.m_keyItem != null)
                 {
                     string data = "";
                     data = __instance.transform.position.x.ToString() + " ";

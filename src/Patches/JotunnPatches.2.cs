@@ -166,9 +166,9 @@ namespace renrozo.Patches
                 var replantPiece = new CustomPiece(pieceName, "replant_v2", pieceConfig2);
                 PieceManager.Instance.AddPiece(replantPiece);
             }
-            catch (Exception)
+            catch (Exception e)
             {
-
+                ZLog.LogError(e);
             }
             finally
             {

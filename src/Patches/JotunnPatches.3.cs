@@ -191,9 +191,10 @@ namespace renrozo.Patches
 				var customItem4 = new CustomItem(itemName4, itemLocalname4, CustomItemConfig);
 				ItemManager.Instance.AddItem(customItem4);
 			}
-			catch (System.Exception)
+			catch (System.Exception e)
 			{ 
-				ZLog.LogError("error adding item_BlackArmorTrollLeatherChest");
+				ZLog.LogError("error adding stone arrows and shields");
+				ZLog.LogError(e);
 			}
 			
 			try{

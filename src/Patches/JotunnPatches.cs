@@ -94,7 +94,7 @@ namespace renrozo.Patches
                         itemDrop.m_itemData.m_shared.m_foodBurnTime = 3600f;
                         itemDrop.m_itemData.m_shared.m_foodStamina = 69f;
                         itemDrop.m_itemData.m_shared.m_foodEitr = 69f;
-                        itemDrop.m_itemData.m_shared.m_food = 1f;
+                        itemDrop.m_itemData.m_shared.m_foodRegen = 1f;
                         itemDrop.m_itemData.m_shared.m_itemType = ItemDrop.ItemData.ItemType.Consumable;
                     }
                     if (itemDrop && itemDrop.m_itemData.m_shared.m_name.Contains("item_sword"))

@@ -34,7 +34,16 @@ namespace renrozo.Patches
                     foreach (Assembly assembly in AppDomain.CurrentDomain.GetAssemblies())
                     {
 
-                        foreach (Type type in assembly.GetTypes())
+                        Type[] types;
+                        try
+                        {
+                            types = assembly.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException e)
+                        {
+                            types = Array.FindAll(e.Types, t => t != null);
+                        }
+                        foreach (Type type in types)
                         {
 
                             if (type.Namespace == "SkToolbox")

@@ -861,9 +861,10 @@ namespace renrozo.Patches
                     }
                     //Dagfinnsdatter
                 }
-                catch (Exception)
+                catch (Exception e)
                 {
                     ZLog.LogError("error AddMerchantItems");
+                    ZLog.LogError(e);
                 }
                 finally
                 {

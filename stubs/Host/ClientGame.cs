@@ -113,6 +113,7 @@ namespace RenrozoHost
             {
                 gate.GetComponent<Door>().m_keyItem = ObjectDB.instance.GetItemPrefab("CryptKey").GetComponent<ItemDrop>();
             }
+            Piece("wood_door", "$piece_wooddoor", typeof(Door));
         }
 
         private static GameObject Item(string name, string itemName, ItemDrop.ItemData.ItemType type)

@@ -2,7 +2,10 @@ using HarmonyLib;
 using renrozo.Patches;
 using RenrozoHost;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using Xunit;
 using Object = UnityEngine.Object;
@@ -36,6 +39,19 @@ namespace renrozo.Tests
             return ZNetScene.instance.m_instances.Values.Last(v => v.name == prefab + "(Clone)").gameObject;
         }
 
+        // An assembly whose type derives from a type of an assembly that is not there: its GetTypes throws.
+        private static void LoadAssemblyWithAnUnloadableType()
+        {
+            var missing = new PersistedAssemblyBuilder(new AssemblyName("renrozo.Tests.Missing"), typeof(object).Assembly);
+            TypeBuilder gone = missing.DefineDynamicModule("Missing").DefineType("Missing.Base", TypeAttributes.Public);
+            gone.CreateType();
+            var broken = new PersistedAssemblyBuilder(new AssemblyName("renrozo.Tests.Broken"), typeof(object).Assembly);
+            broken.DefineDynamicModule("Broken").DefineType("Broken.Mod", TypeAttributes.Public, gone).CreateType();
+            var image = new MemoryStream();
+            broken.Save(image);
+            Assert.Throws<ReflectionTypeLoadException>(() => Assembly.Load(image.ToArray()).GetTypes());
+        }
+
         [Fact]
         public void C1_HandshakeKicksWithoutTheRequiredPlugins_AwakeUnpatchesWithoutModifyDataRate()
         {
@@ -44,6 +60,7 @@ namespace renrozo.Tests
             Assert.Equal(ZNet.ConnectionStatus.ErrorKicked, ZNet.m_connectionStatus);
 
             Object.Destroy(Host.s_scene);
+            LoadAssemblyWithAnUnloadableType();
             Host.BootClientGame(behindChecks: false);
             Assert.DoesNotContain(Harmony.GetAllPatchedMethods(), m => Harmony.GetPatchInfo(m).Owners.Contains("cyrera.renrozo"));
             Host.Stop(); // the next boot loads the plugin again
@@ -203,6 +220,9 @@ namespace renrozo.Tests
             TestHost.Give(player, "CryptKey");
             Build(player, "sunken_crypt_gate").GetComponent<Door>().Interact(player, false, false);
             Assert.Equal(0, player.GetInventory().CountItems("$item_cryptkey"));
+            GameObject door = Build(player, "wood_door"); // no key
+            door.GetComponent<Door>().Interact(player, false, false);
+            Assert.Equal(1, door.GetComponent<ZNetView>().GetZDO().GetInt("state", 0));
             GameObject incinerator = Build(player, "incinerator");
             incinerator.GetComponent<Container>().GetInventory().AddItem(sword);
             incinerator.GetComponentInChildren<Switch>().Interact(player, false, false);
@@ -219,10 +239,10 @@ namespace renrozo.Tests
                 "piece created|Raft(Clone)|Bjorn|", "ship created|Raft(Clone)||Bjorn", "ship controlled|Raft(Clone)|Bjorn|Bjorn",
                 "piece destroyed|Raft(Clone)|Bjorn|Bjorn", "ship destroyed|Raft(Clone)|Bjorn|Bjorn",
                 "piece created|piece_chest_wood(Clone)|Bjorn|", "chest open|piece_chest_wood(Clone)|Bjorn|Bjorn",
-                "piece created|sunken_crypt_gate(Clone)|Bjorn|", "Key|$item_cryptkey|Bjorn|",
+                "piece created|sunken_crypt_gate(Clone)|Bjorn|", "Key|$item_cryptkey|Bjorn|", "piece created|wood_door(Clone)|Bjorn|",
                 "piece created|incinerator(Clone)|Bjorn|", "incinerator|$item_sword_bronze|Bjorn|", "cheat|fly|Bjorn|",
             }, Logs().Where(l => !l.StartsWith("cheat|") || l == "cheat|fly|Bjorn|"));
-            Assert.Equal(new object[] { "Bjorn", false }, Sent("ServerSetWard").Single().parameters);
+            Assert.Empty(Sent("ServerSetWard")); // the raft is no ward
         }
 
         // Only printable ASCII reaches the server: item and raw text as ASCII ('?' for the rest), then every

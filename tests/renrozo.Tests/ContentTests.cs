@@ -126,7 +126,7 @@ namespace renrozo.Tests
             TestHost.Server();
             Host.Stop();
             string log = Log(TestHost.Server);
-            Assert.Contains("[Jotunn] Added 77 items, 163 recipes, 9 status effects", log);
+            Assert.Contains("[Jotunn] Added 77 items, 163 recipes, 10 status effects", log);
             foreach (string error in new[] { "error adding", "renrozo error", "error AddMerchantItems", "Exception", "harpooned", "not added: there is no" })
             {
                 Assert.DoesNotContain(error, log);

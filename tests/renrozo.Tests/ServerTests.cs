@@ -14,11 +14,12 @@ using Xunit;
 namespace renrozo.Tests
 {
     // The server jobs S1-S10. Each test starts the whitelist API replacement on a copy of its example state:
-    // Astrid new, Bjorn bound to steam id ...02, Grim banned.
+    // Astrid new, Bjorn bound to steam id ...02, Grim banned, the admin Admin bound to ...05.
     public class ServerTests : IDisposable
     {
         private const string V = "0.217.46-renrozo10.1.0renrozo";
         private const string BjornId = "76561198000000002";
+        private const string AdminId = "76561198000000005";
         private static readonly Type Patches = typeof(Mod).Assembly.GetType("renrozo.Patches.ServerPatches");
         private readonly string m_saveDir = Utils.GetSaveDataPath();
         private readonly string m_dir = Directory.CreateTempSubdirectory("renrozo-server").FullName;
@@ -153,7 +154,7 @@ namespace renrozo.Tests
             Assert.Contains("INVALID RENROZO SERVER " + Dns.GetHostName(), output.ToString());
             Assert.True(Engine.QuitRequested);
             Assert.EndsWith(" server started", Assert.Single(Logs()));
-            Assert.Equal(3, ((IList)Get("whitelist")).Count);
+            Assert.Equal(4, ((IList)Get("whitelist")).Count);
             Assert.Equal(2, ((IList)Get("groups")).Count); // Astrid's deleted group left out
             Assert.Contains("renrozo_transmute0", (string)Get("recipesraw"));
             Assert.True(File.Exists(Path.Combine(m_dir, "wardlist.txt")));
@@ -256,6 +257,8 @@ namespace renrozo.Tests
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "Bjorn", V);
             string wardlist = Path.Combine(m_dir, "wardlist.txt");
+            Rpc(Host.Connect("76561198000000001", "Astrid", V), "ServerSetWard", "Bjorn", true);
+            Assert.Empty(ZRoutedRpc.instance.m_sent); // only Bjorn or an admin sets Bjorn's
             Rpc(bjorn, "ServerSetWard", "Bjorn", true);
             Assert.Contains("Bjorn", File.ReadAllLines(wardlist));
             Rpc(bjorn, "ServerGetWard", "Bjorn");
@@ -270,14 +273,18 @@ namespace renrozo.Tests
         {
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "Bjorn", V);
+            ZNetPeer admin = Host.Connect(AdminId, "Admin", V);
             ZoneSystem.instance.m_globalKeys.Add("defeated_eikthyr");
             Rpc(bjorn, "ServerBroadcast", "Hail");
             Rpc(bjorn, "ServerResetKeys");
+            Assert.Empty(ZRoutedRpc.instance.m_sent); // admins only
+            Rpc(admin, "ServerBroadcast", "Hail");
+            Rpc(admin, "ServerResetKeys");
             var sent = ZRoutedRpc.instance.m_sent;
             Assert.Equal((ZRoutedRpc.Everybody, "ChatMessage", "Hail"), (sent[0].target, sent[0].method, sent[0].parameters[3]));
             Assert.Equal((ZRoutedRpc.Everybody, "GlobalKeys"), (sent[1].target, sent[1].method));
             Assert.Empty(ZoneSystem.instance.m_globalKeys);
-            Assert.Equal(new[] { BjornId + "|Bjorn Connected", "Reset global keys" }, Logs());
+            Assert.Equal(new[] { BjornId + "|Bjorn Connected", AdminId + "|Admin Connected", "Reset global keys" }, Logs());
         }
 
         [Fact]

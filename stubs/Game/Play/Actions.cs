@@ -37,14 +37,15 @@ public partial class Container : Interactable
 
 public partial class Door : Interactable
 {
-    // A locked door opens for the holder of its key; the state is kept in the door's ZDO.
+    // A locked door opens for the holder of its key (HaveKey answers true for a door without one); the state is kept
+    // in the door's ZDO.
     public bool Interact(Humanoid character, bool hold, bool alt)
     {
         if (hold)
         {
             return false;
         }
-        if (m_keyItem != null && !HaveKey(character))
+        if (!HaveKey(character))
         {
             return true;
         }

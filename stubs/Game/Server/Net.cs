@@ -94,6 +94,11 @@ public partial class ZNet : MonoBehaviour
         return m_peers.FirstOrDefault(peer => peer.IsReady() && peer.m_playerName == name);
     }
 
+    public ZNetPeer GetPeer(long uid)
+    {
+        return m_peers.FirstOrDefault(peer => peer.m_uid == uid);
+    }
+
     // The connection quality of the server (a client's first peer); all zero without one.
     public void GetNetStats(out float localQuality, out float remoteQuality, out int ping, out float outByteSec, out float inByteSec)
     {

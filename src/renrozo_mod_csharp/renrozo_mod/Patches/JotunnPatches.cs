@@ -597,10 +597,10 @@ namespace renrozo.Patches
                          renrozoBandagedEffect.m_ttl = 300f; 
                          renrozoBandagedEffect.m_repeatInterval = 0;                       
 
-                     ObjectDB.instance.m_StatusEffects.Add(renrozoBandagedEffect);
+                     ItemManager.Instance.AddStatusEffect(new CustomStatusEffect(renrozoBandagedEffect, fixReference: false));
 
                          // Set custom status effect on the item during runtime
-                         item.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = ObjectDB.instance.GetStatusEffect("Bandaged".GetStableHashCode());
+                         item.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = renrozoBandagedEffect;
                      }
                  }
 

@@ -45,6 +45,15 @@ namespace renrozo.Patches
         }
 
 
+        // the server itself (sender 0) or a connected admin
+        private static bool isAdmin(long sender)
+        {
+            ZNetPeer _peer = ZNet.instance.GetPeer(sender);
+
+            return sender == 0 || (_peer != null && ClientPatches.isAdmin(_peer.m_playerName));
+        }
+
+
         // server get class
         public static void RPC_GetClass(long sender, string playername)
         {
@@ -96,7 +105,7 @@ namespace renrozo.Patches
             {
                 ZNetPeer _peer = ZNet.instance.GetPeerByPlayerName(playername);
 
-                if (_peer != null && _peer.IsReady())
+                if (_peer != null && _peer.IsReady() && (sender == _peer.m_uid || isAdmin(sender)))
                 {
                     if (add)
                         wardlist.Add(playername);
@@ -124,7 +133,7 @@ namespace renrozo.Patches
         // server broadcast message
         public static void RPC_Broadcast(long sender, string msg)
         {
-            if (ZNet.instance != null && ZNet.instance.IsServer())
+            if (ZNet.instance != null && ZNet.instance.IsServer() && isAdmin(sender))
             {
                 ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "ChatMessage", new Vector3(0f, 0f, 100f), 2, UserInfo.GetLocalUser(), msg, PrivilegeManager.GetNetworkUserId());
             }
@@ -134,7 +143,7 @@ namespace renrozo.Patches
         // reset global keys
         public static void RPC_ResetKeys(long sender)
         {
-            if (ZNet.instance != null && ZNet.instance.IsServer())
+            if (ZNet.instance != null && ZNet.instance.IsServer() && isAdmin(sender))
             {
                 if (ZoneSystem.instance)
                 {
