@@ -1,4 +1,4 @@
-// What SharedPinPatches.cs and JotunnPatches.2.cs name in their using lines. The plugin has no shared-pin,
+// What SharedPinPatches.cs and JotunnPatches.Food.cs name in their using lines. The plugin has no shared-pin,
 // config or vegvisir code yet, so each is declared empty.
 namespace renrozo.Managers
 {
