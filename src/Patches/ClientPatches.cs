@@ -74,7 +74,7 @@ namespace renrozo.Patches
             {
                 if (__instance == Version.CurrentVersion)
                 {
-                    __result += "-renrozo10.1.0";
+                    __result += "-renrozo" + vrpversion;
                 }
             }
         }
@@ -84,10 +84,10 @@ namespace renrozo.Patches
         {
             private static void Postfix()
             {
-                Dictionary<string, bool> dictionary = new Dictionary<string, bool>();
-                Dictionary<string, bool> dictionary2 = new Dictionary<string, bool>();
-                int num = 0;
-                bool flag = false;
+                Dictionary<string, bool> required = new Dictionary<string, bool>();
+                Dictionary<string, bool> optional = new Dictionary<string, bool>();
+                int allowed = 0;
+                bool bad = false;
                 if (!ZNet.instance.IsServer())
                 {
                     ZLog.LogWarning("RENROZO CLIENT 10.1.0");
@@ -96,112 +96,106 @@ namespace renrozo.Patches
                         if (isAdmin())
                         {
                             ZLog.LogError("RENROZO ADMIN");
-                            dictionary2.Add("SKTOOLBOX", false);
-                            dictionary2.Add("EASYSPAWNER", false);
-                            dictionary2.Add("TERRAINRESET", false);
-                            dictionary2.Add("MAPTELEPORT", false);
-                            dictionary2.Add("GENERICOBJECTREMOVER", false);
-                            dictionary2.Add("LOCAT", false);
-                            dictionary2.Add("PLANBUILD", false);
-                            dictionary2.Add("UNITYEXPLORER", false);
-                            dictionary2.Add("ASSETTESTER", false);
-                            dictionary2.Add("INFINITY", false);
-                            dictionary2.Add("VNEI", false);
-                            dictionary2.Add("DEVCOMMANDS", false);
-                            dictionary2.Add("XRAY", false);
-                            dictionary2.Add("ESP", false);
-                            dictionary2.Add("WORLD_EDIT_COMMANDS", false);
-                            dictionary2.Add("UPGRADE_WORLD", false);
-                            dictionary2.Add("ZONESCOUTER", false);
+                            optional.Add("SKTOOLBOX", false);
+                            optional.Add("EASYSPAWNER", false);
+                            optional.Add("TERRAINRESET", false);
+                            optional.Add("MAPTELEPORT", false);
+                            optional.Add("GENERICOBJECTREMOVER", false);
+                            optional.Add("LOCAT", false);
+                            optional.Add("PLANBUILD", false);
+                            optional.Add("UNITYEXPLORER", false);
+                            optional.Add("ASSETTESTER", false);
+                            optional.Add("INFINITY", false);
+                            optional.Add("VNEI", false);
+                            optional.Add("DEVCOMMANDS", false);
+                            optional.Add("XRAY", false);
+                            optional.Add("ESP", false);
+                            optional.Add("WORLD_EDIT_COMMANDS", false);
+                            optional.Add("UPGRADE_WORLD", false);
+                            optional.Add("ZONESCOUTER", false);
                         }
                     }
-                    dictionary.Add("1010101110.ME", false);
-                    dictionary.Add("1010101110.ROLL", false);
-                    dictionary.Add("1010101110.SHROOMS", false);
-                    dictionary.Add("1010101110.SPARRING", false);
-                    dictionary.Add("1010101110.MODELCHANGER", false);
-                    dictionary.Add("1010101110.GOLDBEES", false);
-                    dictionary.Add("SERVERCHARACTERS", false);
-                    dictionary.Add("CREATURELEVELCONTROL", false);
-                    dictionary.Add("SPAWN_THAT", false);
-                    dictionary.Add("DROP_THAT", false);
-                    dictionary.Add("JOTUNN", false);
-                    dictionary.Add("POSITIONALAUDIO", false);
-                    dictionary.Add("COM.BRUCE.VALHEIM.COMFYQUICKSLOTS", false);
-                    dictionary.Add("PLUMGA.CLUTTER", false);
-                    dictionary.Add("BLACKS7AR.COOKINGADDITIONS", false);
-                    num += dictionary.Count;
-                    num++;
-                    num++;
+                    required.Add("1010101110.ME", false);
+                    required.Add("1010101110.ROLL", false);
+                    required.Add("1010101110.SHROOMS", false);
+                    required.Add("1010101110.SPARRING", false);
+                    required.Add("1010101110.MODELCHANGER", false);
+                    required.Add("1010101110.GOLDBEES", false);
+                    required.Add("SERVERCHARACTERS", false);
+                    required.Add("CREATURELEVELCONTROL", false);
+                    required.Add("SPAWN_THAT", false);
+                    required.Add("DROP_THAT", false);
+                    required.Add("JOTUNN", false);
+                    required.Add("POSITIONALAUDIO", false);
+                    required.Add("COM.BRUCE.VALHEIM.COMFYQUICKSLOTS", false);
+                    required.Add("PLUMGA.CLUTTER", false);
+                    required.Add("BLACKS7AR.COOKINGADDITIONS", false);
+                    allowed += required.Count;
+                    allowed++;
+                    allowed++;
                     foreach (KeyValuePair<string, PluginInfo> kvp in BepInEx.Bootstrap.Chainloader.PluginInfos)
                     {
                         string upper_kvp = kvp.Key.ToString().ToUpperInvariant();
-                        foreach (string plugin in dictionary.Keys.ToList())
+                        foreach (string plugin in required.Keys.ToList())
                         {
                             bool found = ClientPatches.Contains(upper_kvp, plugin, StringComparison.InvariantCultureIgnoreCase);
                             if (found)
                             {
                                 ZLog.Log("RENROZO CLIENT - found required plugin " + plugin + " " + upper_kvp);
-                                dictionary[plugin] = true;
+                                required[plugin] = true;
                             }
                         }
                     }
-                    foreach (KeyValuePair<string, bool> keyValuePair in dictionary)
+                    foreach (KeyValuePair<string, bool> keyValuePair in required)
                     {
                         if (!keyValuePair.Value)
                         {
                             ZLog.LogError("RENROZO CLIENT - did not find required plugin " + keyValuePair.Key);
-                            flag = true;
+                            bad = true;
                         }
                     }
 
-                    dictionary2.Add("PAGEABLE.BUILD.HUD", false);
-                    dictionary2.Add("COMPASS", false);
-                    dictionary2.Add("GIZMO", false);
-                    dictionary2.Add("MINIMALUI", false);
-                    dictionary2.Add("ORYXEN.VALHEIM.UI.DISPLAYDAYTIME", false);
-                    dictionary2.Add("QUICK_STACK", false);
-                    dictionary2.Add("VALHEIM.DISPLAYINFO", false);
-                    dictionary2.Add("CAMERAMOD.KAILEN_", false);
-                    dictionary2.Add("ONTRIGGER.VPO", false);
-                    dictionary2.Add("BETTERDISCORDPRESENCE", false);
-                    dictionary2.Add("ITEM_STAND_ALL_ITEMS", false);
-                    dictionary2.Add("CUSTOMLOADINGSCREENS", false);
-                    dictionary2.Add("EMOTEWHEEL", false);
-                    dictionary2.Add("TRASH", false);
-                    dictionary2.Add("BRUCE.VALHEIM.COMFY.DUMPSTERFIRE", false);
-                    dictionary2.Add("AZUMATT.FIRSTPERSONMODE", false);
+                    optional.Add("PAGEABLE.BUILD.HUD", false);
+                    optional.Add("COMPASS", false);
+                    optional.Add("GIZMO", false);
+                    optional.Add("MINIMALUI", false);
+                    optional.Add("ORYXEN.VALHEIM.UI.DISPLAYDAYTIME", false);
+                    optional.Add("QUICK_STACK", false);
+                    optional.Add("VALHEIM.DISPLAYINFO", false);
+                    optional.Add("CAMERAMOD.KAILEN_", false);
+                    optional.Add("ONTRIGGER.VPO", false);
+                    optional.Add("BETTERDISCORDPRESENCE", false);
+                    optional.Add("ITEM_STAND_ALL_ITEMS", false);
+                    optional.Add("CUSTOMLOADINGSCREENS", false);
+                    optional.Add("EMOTEWHEEL", false);
+                    optional.Add("TRASH", false);
+                    optional.Add("BRUCE.VALHEIM.COMFY.DUMPSTERFIRE", false);
+                    optional.Add("AZUMATT.FIRSTPERSONMODE", false);
                     foreach (KeyValuePair<string, PluginInfo> kvp in BepInEx.Bootstrap.Chainloader.PluginInfos)
                     {
                         string upper_kvp = kvp.Key.ToString().ToUpperInvariant();
-                        foreach (string plugin in dictionary2.Keys.ToList())
+                        foreach (string plugin in optional.Keys.ToList())
                         {
                             bool found = ClientPatches.Contains(upper_kvp, plugin, StringComparison.InvariantCultureIgnoreCase);
                             if (found)
                             {
                                 ZLog.Log("RENROZO CLIENT - found optional plugin " + plugin);
-                                dictionary2[plugin] = true;
-                                num++;
+                                optional[plugin] = true;
+                                allowed++;
                             }
                         }
                     }
-                    if (BepInEx.Bootstrap.Chainloader.PluginInfos.Count > num)
+                    if (BepInEx.Bootstrap.Chainloader.PluginInfos.Count > allowed)
                     {
-                        ZLog.LogError(string.Concat(new string[]
-                        {
-                        "RENROZO CLIENT - #plugins req",
-                        num.ToString(),
-                        " found",
-                        BepInEx.Bootstrap.Chainloader.PluginInfos.Count.ToString()
-                        }));
-                        flag = true;
+                        ZLog.LogError("RENROZO CLIENT - #plugins req" + allowed.ToString() + " found" + BepInEx.Bootstrap.Chainloader.PluginInfos.Count.ToString());
+                        bad = true;
                     }
-                    if (flag)
+                    if (bad)
                     {
                         ZLog.LogError("RENROZO ERROR");
-                        foreach (KeyValuePair<string, PluginInfo> keyValuePair2 in BepInEx.Bootstrap.Chainloader.PluginInfos)
+                        foreach (KeyValuePair<string, PluginInfo> kvp in BepInEx.Bootstrap.Chainloader.PluginInfos)
                         {
-                            ZLog.Log(keyValuePair2.Key.ToString().ToUpper());
+                            ZLog.Log(kvp.Key.ToString().ToUpper());
                         }
                         ZNet.m_connectionStatus = ZNet.ConnectionStatus.ErrorKicked;
                     }
@@ -215,19 +209,18 @@ namespace renrozo.Patches
             private static bool Prefix(ref Character c, ref EnemyHud __instance, ref bool __result)
             {
                 __result = false;
-                float num = Vector3.SqrMagnitude(c.transform.position - __instance.m_refPoint);
-                bool flag = c.IsBoss() && num < __instance.m_maxShowDistanceBoss * __instance.m_maxShowDistanceBoss;
-                if (flag)
+                float sqrDistance = Vector3.SqrMagnitude(c.transform.position - __instance.m_refPoint);
+                if (c.IsBoss() && sqrDistance < __instance.m_maxShowDistanceBoss * __instance.m_maxShowDistanceBoss)
                 {
                     __result = c.GetComponent<BaseAI>().IsAlerted();
                 }
                 else if (c.IsPlayer() && !ClientPatches.isAdmin())
                 {
-                    float num2 = 2f;
-                    __result = (!c.IsCrouching() && num < num2 * num2);
+                    float range = 2f;
+                    __result = (!c.IsCrouching() && sqrDistance < range * range);
                     __result = false;
                 }
-                else if (num < 100f)
+                else if (sqrDistance < 100f)
                 {
                     __result = true;
                 }
@@ -241,7 +234,7 @@ namespace renrozo.Patches
         {
             private static bool Prefix(long sender, HitData hit, WearNTear __instance)
             {
-                bool flag = true;
+                bool allow = true;
                 if (hit != null)
                 {
                     if (hit.GetAttacker() != null && hit.GetAttacker().IsPlayer() && __instance.gameObject != null)
@@ -257,19 +250,19 @@ namespace renrozo.Patches
                                     SendModerationLog(player.GetHoverName(), __instance.gameObject.name, "damaged", privateArea.m_piece.m_creator.ToString(), logstring);
                                     if (ClientPatches.isAdmin())
                                     {
-                                        flag = true;
+                                        allow = true;
                                     }
                                     else if (privateArea.m_piece.m_creator != player.GetPlayerID() && !privateArea.IsPermitted(player.GetPlayerID()))
                                     {
                                         privateArea.FlashShield(false);
-                                        flag = false;
+                                        allow = false;
                                     }
                                 }
                             }
                         }
                     }
                 }
-                return flag;
+                return allow;
             }
         }
 
@@ -282,12 +275,10 @@ namespace renrozo.Patches
 
             private static bool Prefix(ref PrivateArea __instance)
             {
-                bool flag = __instance;
-                if (flag)
+                if (__instance)
                 {
                     Piece component = __instance.gameObject.GetComponent<Piece>();
-                    bool flag2 = component != null && component.m_name == "WardAdmin";
-                    if (flag2)
+                    if (component != null && component.m_name == "WardAdmin")
                     {
                         __instance.m_radius = rangeadmin;
                     }
@@ -301,20 +292,16 @@ namespace renrozo.Patches
 
             private static void Postfix(ref PrivateArea __instance)
             {
-                bool flag = __instance;
-                if (flag)
+                if (__instance)
                 {
-                    bool flag2 = __instance.m_areaMarker != null;
-                    if (flag2)
+                    if (__instance.m_areaMarker != null)
                     {
                         __instance.m_areaMarker.m_radius = __instance.m_radius;
                     }
-                    bool flag3 = __instance.m_flashEffect != null && __instance.m_flashEffect.m_effectPrefabs != null && __instance.m_flashEffect.m_effectPrefabs.Length != 0;
-                    if (flag3)
+                    if (__instance.m_flashEffect != null && __instance.m_flashEffect.m_effectPrefabs != null && __instance.m_flashEffect.m_effectPrefabs.Length != 0)
                     {
                         ParticleSystem componentInChildren = __instance.m_flashEffect.m_effectPrefabs[0].m_prefab.transform.GetComponentInChildren<ParticleSystem>();
-                        bool flag4 = componentInChildren != null;
-                        if (flag4)
+                        if (componentInChildren != null)
                         {
                             ParticleSystem.MainModule main = componentInChildren.main;
                             main.startSize = __instance.m_radius * 2f;
@@ -329,23 +316,13 @@ namespace renrozo.Patches
         {
             private static void Postfix(ref string __result, ref PrivateArea __instance)
             {
-                long @long = __instance.m_nview.GetZDO().GetLong("decaytimer", 123L);
-                bool flag = @long != 123L;
-                if (flag)
+                long decaytimer = __instance.m_nview.GetZDO().GetLong("decaytimer", 123L);
+                if (decaytimer != 123L)
                 {
-                    DateTime dateTime = new DateTime(@long, DateTimeKind.Local);
+                    DateTime dateTime = new DateTime(decaytimer, DateTimeKind.Local);
                     dateTime = dateTime.AddDays(10.0);
-                    DateTime dateTime2 = dateTime.ToLocalTime();
-                    __result = string.Concat(new string[]
-                    {
-                    __result,
-                    "\n[<color=purple><b>",
-                    dateTime2.ToShortDateString(),
-                    " ",
-                    dateTime2.ToShortTimeString(),
-                    "</b></color>] until decay",
-                    Environment.NewLine
-                    });
+                    DateTime decay = dateTime.ToLocalTime();
+                    __result = __result + "\n[<color=purple><b>" + decay.ToShortDateString() + " " + decay.ToShortTimeString() + "</b></color>] until decay" + Environment.NewLine;
                 }
                 __result += "use floam on this ward to recharge it";
             }
@@ -361,8 +338,8 @@ namespace renrozo.Patches
                     if (__instance.m_nview.IsValid())
                     {
                         Inventory inventory = user.GetInventory();
-                        int num = inventory.CountItems(item.m_shared.m_name, -1, true);
-                        if (num >= 10)
+                        int count = inventory.CountItems(item.m_shared.m_name, -1, true);
+                        if (count >= 10)
                         {
                             user.Message(MessageHud.MessageType.Center, "the ward is recharged");
                             inventory.RemoveItem(item.m_shared.m_name, 10);
@@ -381,10 +358,7 @@ namespace renrozo.Patches
             {
                 if ((ClientPatches.isAdmin() || __instance.IsPermitted(Player.m_localPlayer.GetPlayerID())) && !hold)
                 {
-                    __instance.m_nview.InvokeRPC("ToggleEnabled", new object[]
-                    {
-                    __instance.m_piece.m_creator
-                    });
+                    __instance.m_nview.InvokeRPC("ToggleEnabled", __instance.m_piece.m_creator);
                     return false;
                 }
                 return true;
@@ -410,14 +384,14 @@ namespace renrozo.Patches
             {
                 if (__instance.m_nview.IsValid() && __instance.m_nview.IsOwner())
                 {
-                    long num = __instance.m_nview.GetZDO().GetLong("decaytimer", 123L);
-                    if (num == 123L)
+                    long decaytimer = __instance.m_nview.GetZDO().GetLong("decaytimer", 123L);
+                    if (decaytimer == 123L)
                     {
                         ClientPatches.SendModerationLog("", "", "new ward", __instance.GetCreatorName(), "");
-                        num = DateTime.Now.Ticks;
-                        __instance.m_nview.GetZDO().Set("decaytimer", num);
+                        decaytimer = DateTime.Now.Ticks;
+                        __instance.m_nview.GetZDO().Set("decaytimer", decaytimer);
                     }
-                    DateTime dateTime = new DateTime(num);
+                    DateTime dateTime = new DateTime(decaytimer);
                     if (DateTime.Now > dateTime.AddDays(10.0) && __instance.IsEnabled())
                     {
                         ClientPatches.SendModerationLog("", "", "ward timer deactivate!", __instance.GetCreatorName(), dateTime.ToLongDateString() + " " + DateTime.Now.ToLongTimeString());
@@ -456,32 +430,27 @@ namespace renrozo.Patches
             {
                 if (Player.m_localPlayer != null && __instance.GetPlayerID() == Player.m_localPlayer.GetPlayerID())
                 {
-                    bool flag = !ClientPatches.cheatInfstam && (__instance.m_runStaminaDrain == 0f || __instance.m_maxStamina > 800f);
-                    if (flag)
+                    if (!ClientPatches.cheatInfstam && (__instance.m_runStaminaDrain == 0f || __instance.m_maxStamina > 800f))
                     {
                         ClientPatches.cheatInfstam = true;
                         ClientPatches.SendModerationLog(__instance.GetPlayerName(), "infstam", "cheat", "", "");
                     }
-                    bool flag2 = !ClientPatches.cheatGhost && __instance.m_ghostMode;
-                    if (flag2)
+                    if (!ClientPatches.cheatGhost && __instance.m_ghostMode)
                     {
                         ClientPatches.cheatGhost = true;
                         ClientPatches.SendModerationLog(__instance.GetPlayerName(), "ghost", "cheat", "", "");
                     }
-                    bool flag3 = !ClientPatches.cheatNocost && __instance.m_noPlacementCost;
-                    if (flag3)
+                    if (!ClientPatches.cheatNocost && __instance.m_noPlacementCost)
                     {
                         ClientPatches.cheatNocost = true;
                         ClientPatches.SendModerationLog(__instance.GetPlayerName(), "nocost", "cheat", "", "");
                     }
-                    bool flag4 = !ClientPatches.cheatGod && __instance.m_godMode;
-                    if (flag4)
+                    if (!ClientPatches.cheatGod && __instance.m_godMode)
                     {
                         ClientPatches.cheatGod = true;
                         ClientPatches.SendModerationLog(__instance.GetPlayerName(), "god", "cheat", "", "");
                     }
-                    bool flag5 = !ClientPatches.cheatFly && __instance.m_debugFly;
-                    if (flag5)
+                    if (!ClientPatches.cheatFly && __instance.m_debugFly)
                     {
                         ClientPatches.cheatFly = true;
                         ClientPatches.SendModerationLog(__instance.GetPlayerName(), "fly", "cheat", "", "");
@@ -505,24 +474,19 @@ namespace renrozo.Patches
                         }
                         if (ZNetScene.instance != null && ZNet.m_connectionStatus == ZNet.ConnectionStatus.Connected)
                         {
-                            float num;
-                            float num2;
-                            int num3;
-                            float num4;
-                            float num5;
-                            ZNet.instance.GetNetStats(out num, out num2, out num3, out num4, out num5);
-                            if (num3 > 600)
+                            ZNet.instance.GetNetStats(out float localQuality, out float remoteQuality, out int ping, out float outByteSec, out float inByteSec);
+                            if (ping > 600)
                             {
                                 ClientPatches.SendModerationLog(__instance.GetPlayerName(), "", "ping kicked", "", "");
                                 ZLog.LogError("RENROZO ERROR: PING OUT OF BOUNDS");
-                                ZLog.LogError(num3.ToString());
+                                ZLog.LogError(ping.ToString());
                                 Game.instance.Logout(true, true);
                             }
-                            if (!ZNet.instance.IsServer() && (num < 0.5f || num2 < 0.5f))
+                            if (!ZNet.instance.IsServer() && (localQuality < 0.5f || remoteQuality < 0.5f))
                             {
                                 ClientPatches.SendModerationLog(__instance.GetPlayerName(), "", "quality kicked", "", "");
                                 ZLog.LogError("RENROZO ERROR: QUALITY OUT OF BOUNDS");
-                                ZLog.LogError(num.ToString() + " " + num2.ToString());
+                                ZLog.LogError(localQuality.ToString() + " " + remoteQuality.ToString());
                                 Game.instance.Logout(true, true);
                             }
                         }
@@ -605,19 +569,19 @@ namespace renrozo.Patches
         public static bool Contains(string source, string toCheck, StringComparison comp)
         {
             Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
-            string source2 = source.ToUpperInvariant();
-            string toCheck2 = toCheck.ToUpperInvariant();
-            return source2.Contains(toCheck2);
+            string upperSource = source.ToUpperInvariant();
+            string upperToCheck = toCheck.ToUpperInvariant();
+            return upperSource.Contains(upperToCheck);
         }
 
         public static bool isAdmin()
         {
-            bool flag = false;
+            bool admin = false;
             if (Game.instance != null && Game.instance.m_playerProfile != null)
             {
-                flag = admins.Contains(Game.instance.m_playerProfile.m_playerName.ToUpperInvariant());
+                admin = admins.Contains(Game.instance.m_playerProfile.m_playerName.ToUpperInvariant());
             }
-            return flag;
+            return admin;
         }
 
         public static bool isAdmin(string name)
@@ -639,10 +603,7 @@ namespace renrozo.Patches
             logstr = Regex.Replace(logstr, @"[^\u0009\u000A\u000D\u0020-\u007E]", "");
             if (ZRoutedRpc.instance != null && !ZRoutedRpc.instance.m_server)
             {
-                ZRoutedRpc.instance.InvokeRoutedRPC("ServerModerationLog", new object[]
-                {
-                logstr
-                });
+                ZRoutedRpc.instance.InvokeRoutedRPC("ServerModerationLog", logstr);
             }
         }
         public static void SendBroadcast(string message)
@@ -650,11 +611,7 @@ namespace renrozo.Patches
             if (ZRoutedRpc.instance != null && !ZRoutedRpc.instance.m_server)
             {
                 if (isAdmin())
-                    ZRoutedRpc.instance.InvokeRoutedRPC("ServerBroadcast",
-                            new object[]
-                            {
-                                message
-                            });
+                    ZRoutedRpc.instance.InvokeRoutedRPC("ServerBroadcast", message);
             }
         }
 
@@ -764,27 +721,27 @@ namespace renrozo.Patches
                                     {
                                         if (item.m_shared.m_name == "Bandage")
                                         {
-                                            StatusEffect statusEffect = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
-                                            if (statusEffect != null)
+                                            StatusEffect wounded = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
+                                            if (wounded != null)
                                             {
-                                                float num = statusEffect.GetRemaningTime() * 0.5f;
-                                                statusEffect.m_time += num;
-                                                __instance.m_timeSinceDeath += num;
+                                                float healed = wounded.GetRemaningTime() * 0.5f;
+                                                wounded.m_time += healed;
+                                                __instance.m_timeSinceDeath += healed;
                                             }
                                         }
                                         if (item.m_shared.m_name == "BandageShiny")
                                         {
-                                            StatusEffect statusEffect2 = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
-                                            if (statusEffect2 != null)
+                                            StatusEffect wounded = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
+                                            if (wounded != null)
                                             {
-                                                float num2 = statusEffect2.GetRemaningTime() * 0.75f;
-                                                statusEffect2.m_time += num2;
-                                                __instance.m_timeSinceDeath += num2;
+                                                float healed = wounded.GetRemaningTime() * 0.75f;
+                                                wounded.m_time += healed;
+                                                __instance.m_timeSinceDeath += healed;
                                             }
                                         }
                                     }
-                                    string text = (item.m_crafterID == 0L) ? " | uncrafted | " : (" | crafted by | " + item.m_crafterName + " ");
-                                    SendModerationLog(__instance.GetPlayerName(), item.m_shared.m_name, "consume", text, "");
+                                    string crafted = (item.m_crafterID == 0L) ? " | uncrafted | " : (" | crafted by | " + item.m_crafterName + " ");
+                                    SendModerationLog(__instance.GetPlayerName(), item.m_shared.m_name, "consume", crafted, "");
 
                                 }
                             }
@@ -888,9 +845,9 @@ namespace renrozo.Patches
 
             private static void Postfix(ref List<ServerStatus> allServers)
             {
-                ServerJoinDataDedicated dja = new ServerJoinDataDedicated("203.0.113.10");
-                dja.m_serverName = "RENROZO Season 10";
-                ServerStatus item = new ServerStatus(dja);
+                ServerJoinDataDedicated joinData = new ServerJoinDataDedicated("203.0.113.10");
+                joinData.m_serverName = "RENROZO Season 10";
+                ServerStatus item = new ServerStatus(joinData);
                 item.m_playerCount = 69u;
                 allServers.Add(item);
                 ClientPatches.checkforcheats();
@@ -928,14 +885,12 @@ namespace renrozo.Patches
         {
             private static bool Prefix(ref Talker.Type type, ref string text)
             {
-                bool result;
                 if (Player.m_localPlayer)
                 {
                     Player.m_localPlayer.GetComponent<Talker>().Say(type, text);
                 }
-                result = false;
 
-                return result;
+                return false;
             }
         }
 
@@ -953,17 +908,14 @@ namespace renrozo.Patches
         {
             private static bool Prefix(ref GameObject go, ref long senderID, ref Vector3 pos, ref Talker.Type type, ref UserInfo user, ref string text, ref Chat __instance)
             {
-                bool result;
                 if (type == Talker.Type.Ping)
                 {
                     text = text.Replace('<', ' ');
                     text = text.Replace('>', ' ');
                     __instance.AddInworldText(go, senderID, pos, type, user, text);
-                    result = false;
+                    return false;
                 }
-                else result = true;
-
-                return result;
+                else return true;
 
             }
         }
@@ -987,8 +939,8 @@ namespace renrozo.Patches
                             {
                                 __instance.SetPVP(true);
                             }
-                            StatusEffect statusEffect = __instance.m_seman.GetStatusEffect("Poozy".GetStableHashCode());
-                            if (statusEffect != null)
+                            StatusEffect poozy = __instance.m_seman.GetStatusEffect("Poozy".GetStableHashCode());
+                            if (poozy != null)
                             {
                                 __instance.m_swimDepth = 20f;
                             }
@@ -996,11 +948,11 @@ namespace renrozo.Patches
                             {
                                 __instance.m_swimDepth = 1.5f;
                             }
-                            StatusEffect statusEffect2 = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
+                            StatusEffect wounded = __instance.m_seman.GetStatusEffect("Wounded".GetStableHashCode());
                             PostProcessingBehaviour component = GameCamera.instance.gameObject.GetComponent<PostProcessingBehaviour>();
                             if (component != null)
                             {
-                                if (statusEffect2 != null)
+                                if (wounded != null)
                                 {
                                     component.m_Vignette.model.enabled = true;
                                     component.m_Vignette.model.m_Settings.color = new Color(0f, 0f, 0f, 0.8f);
@@ -1017,7 +969,7 @@ namespace renrozo.Patches
                                         component.m_Vignette.model.enabled = false;
                                     }
                                 }
-                                if (!statusEffect2)
+                                if (!wounded)
                                 {
                                     if (component.m_ColorGrading.model.m_Settings.basic.saturation != 1f)
                                     {
@@ -1180,14 +1132,8 @@ namespace renrozo.Patches
                 catch (Exception)
                 {
                 }
-                ZRoutedRpc.instance.InvokeRoutedRPC("ServerGetClass", new object[]
-                {
-                    Player.m_localPlayer.GetPlayerName()
-                });
-                ZRoutedRpc.instance.InvokeRoutedRPC("ServerGetWard", new object[]
-                {
-                    Player.m_localPlayer.GetPlayerName()
-                });
+                ZRoutedRpc.instance.InvokeRoutedRPC("ServerGetClass", Player.m_localPlayer.GetPlayerName());
+                ZRoutedRpc.instance.InvokeRoutedRPC("ServerGetWard", Player.m_localPlayer.GetPlayerName());
             }
         }
 
@@ -1198,7 +1144,7 @@ namespace renrozo.Patches
             private static void Postfix(ref Skills.Skill __instance, ref bool __result)
             {
                 float skillcap = 25f;
-                float num2 = 25f;
+                float groupbonus = 25f;
 
                 switch (__instance.m_info.m_skill.ToString().ToLower())
                 {
@@ -1206,32 +1152,32 @@ namespace renrozo.Patches
                     case "knives":
                         if (ClientPatches.groups.Contains("Blades"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "axes":
                         if (ClientPatches.groups.Contains("Axes"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "clubs":
                         if (ClientPatches.groups.Contains("Blunt"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "bows":
                         if (ClientPatches.groups.Contains("Bows"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "polearms":
                     case "spears":
                         if (ClientPatches.groups.Contains("Stakes"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "fists":
@@ -1239,14 +1185,14 @@ namespace renrozo.Patches
                     case "unarmed":
                         if (ClientPatches.groups.Contains("Strong"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     case "woodcutting":
                     case "pickaxes":
                         if (ClientPatches.groups.Contains("Laborer"))
                         {
-                            skillcap += num2;
+                            skillcap += groupbonus;
                         }
                         break;
                     default:
@@ -1392,7 +1338,6 @@ namespace renrozo.Patches
             private static void Postfix(ref Fish __instance)
             {
                 __instance.m_baseHookChance = 0.8f;
-                return;
             }
         }
 
@@ -1420,7 +1365,7 @@ namespace renrozo.Patches
             private static void Postfix(long uid, ref Piece __instance)
             {
                 Player player = Player.GetPlayer(uid);
-                if ((bool)player && (bool)__instance.m_nview && __instance.m_nview.GetZDO() != null)
+                if (player && __instance.m_nview && __instance.m_nview.GetZDO() != null)
                 {
                     string data = "";
                     data = __instance.transform.position.x.ToString() + " ";
@@ -1432,11 +1377,7 @@ namespace renrozo.Patches
 
                     if (__instance.m_name == "Ward")
                     {
-                        ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", new object[]
-                        {
-                        player.GetPlayerName(),
-                        true
-                        });
+                        ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", player.GetPlayerName(), true);
                     }
                 }
             }
@@ -1447,7 +1388,7 @@ namespace renrozo.Patches
         {
             private static void Postfix(ref Piece __instance)
             {
-                if ((bool)__instance.m_nview && __instance.m_nview.IsOwner())
+                if (__instance.m_nview && __instance.m_nview.IsOwner())
                 {
                     string data = "";
                     data = __instance.transform.position.x.ToString() + " ";
@@ -1459,11 +1400,7 @@ namespace renrozo.Patches
                     SendModerationLog(String.Join(",", playerList.Select(p => p.GetPlayerName())), __instance.gameObject.name, "piece destroyed", __instance.m_nview.GetZDO().GetString("creatorName", ""), data);
                     if (__instance.m_name == "Ward")
                     {
-                        ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", new object[]
-                            {
-                                ((string) __instance.m_nview.GetZDO().GetString("creatorName", "")),
-                                false
-                            });
+                        ZRoutedRpc.instance.InvokeRoutedRPC("ServerSetWard", __instance.m_nview.GetZDO().GetString("creatorName", ""), false);
                     }
                 }
             }
@@ -1483,20 +1420,20 @@ namespace renrozo.Patches
                         {
                             if (__instance.m_nview.IsValid())
                             {
-                                string data2 = "";
+                                string creator = "";
                                 if (__instance.m_piece != null)
                                 {
                                     ZDO zdo = __instance.m_piece.m_nview.GetZDO();
                                     if (zdo != null && zdo.IsValid())
                                     {
-                                        data2 = zdo.GetString("creatorName", "");
+                                        creator = zdo.GetString("creatorName", "");
                                     }
                                 }
-                                string text = "";
-                                text = __instance.transform.position.x.ToString() + " ";
-                                text += __instance.transform.position.z.ToString() + " ";
-                                text += __instance.transform.position.y.ToString();
-                                SendModerationLog(player.GetHoverName(), __instance.gameObject.name, "chest open", data2, text);
+                                string data = "";
+                                data = __instance.transform.position.x.ToString() + " ";
+                                data += __instance.transform.position.z.ToString() + " ";
+                                data += __instance.transform.position.y.ToString();
+                                SendModerationLog(player.GetHoverName(), __instance.gameObject.name, "chest open", creator, data);
                             }
                         }
                     }
@@ -1624,7 +1561,7 @@ namespace renrozo.Patches
                     }
                 }
                 __instance.m_nview.GetZDO().Set("dead", true);
-                __instance.m_nview.InvokeRPC(ZNetView.Everybody, "OnDeath", Array.Empty<object>());
+                __instance.m_nview.InvokeRPC(ZNetView.Everybody, "OnDeath");
                 Game.instance.IncrementPlayerStat(PlayerStatType.Deaths, 1f);
                 switch (__instance.m_lastHit.m_hitType)
                 {
@@ -1740,7 +1677,7 @@ namespace renrozo.Patches
             private static void Postfix(ref TombStone __instance)
             {
                 __instance.m_worldText.text = "";
-                if ((bool)Player.m_localPlayer && Player.m_localPlayer.GetPlayerName() == __instance.m_nview.GetZDO().GetString("ownerName"))
+                if (Player.m_localPlayer && Player.m_localPlayer.GetPlayerName() == __instance.m_nview.GetZDO().GetString("ownerName"))
                 {
                     __instance.m_worldText.text = "Mine";
                 }
@@ -1753,7 +1690,7 @@ namespace renrozo.Patches
             private static void Postfix(ref TombStone __instance)
             {
                 __instance.m_worldText.text = "";
-                if ((bool)Player.m_localPlayer && Player.m_localPlayer.GetPlayerName() == __instance.m_nview.GetZDO().GetString("ownerName"))
+                if (Player.m_localPlayer && Player.m_localPlayer.GetPlayerName() == __instance.m_nview.GetZDO().GetString("ownerName"))
                 {
                     __instance.m_worldText.text = "Mine";
                 }
