@@ -46,7 +46,7 @@ namespace renrozo
             pobj.pid = pid;
 
             string json = SimpleJson.SimpleJson.SerializeObject(
-                (object)pobj
+                pobj
             );
             using (UnityWebRequest request = new("http://localhost:3333/db/whitelist/new", "POST"))
             {

@@ -11,7 +11,7 @@ namespace renrozo.Patches
         public static void RPC_ModerationLog(long sender, string msg)
         {
 
-            if ((bool)ZNet.instance && ZNet.instance.IsServer())
+            if (ZNet.instance && ZNet.instance.IsServer())
             {
                 string logPath = Utils.GetSaveDataPath() + "/moderation.txt";
                 using (StreamWriter streamWriter = new StreamWriter(logPath, append: true))

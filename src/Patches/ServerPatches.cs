@@ -38,10 +38,10 @@ namespace renrozo.Patches
             dbLog.c = creator;
             dbLog.r = raw;
 
-            string sl = SimpleJson.SimpleJson.SerializeObject(dbLog);
-            sl = System.Text.RegularExpressions.Regex.Replace(sl, @"[^\u0009\u000A\u000D\u0020-\u007E]", "");
+            string logstr = SimpleJson.SimpleJson.SerializeObject(dbLog);
+            logstr = System.Text.RegularExpressions.Regex.Replace(logstr, @"[^\u0009\u000A\u000D\u0020-\u007E]", "");
 
-            ServerPatches.RPC_ModerationLog(0, sl);
+            ServerPatches.RPC_ModerationLog(0, logstr);
         }
 
 
@@ -135,7 +135,7 @@ namespace renrozo.Patches
         {
             if (ZNet.instance != null && ZNet.instance.IsServer() && isAdmin(sender))
             {
-                ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "ChatMessage", new Vector3(0f, 0f, 100f), 2, UserInfo.GetLocalUser(), msg, PrivilegeManager.GetNetworkUserId());
+                ZRoutedRpc.instance.InvokeRoutedRPC(ZRoutedRpc.Everybody, "ChatMessage", new Vector3(0f, 0f, 100f), (int)Talker.Type.Shout, UserInfo.GetLocalUser(), msg, PrivilegeManager.GetNetworkUserId());
             }
         }
 
@@ -467,8 +467,7 @@ namespace renrozo.Patches
                     {
                         timers[key] = timers[key] - 1;
 
-                        bool keyShouldBeRemoved = timers[key] < 0;
-                        if (keyShouldBeRemoved)
+                        if (timers[key] < 0)
                         {
                             timers.Remove(key);
                         }
@@ -495,9 +494,9 @@ namespace renrozo.Patches
 
                 pkg.SetPos(0);
 
-                if (ZNet.instance.IsServer() && !vs.Contains("-renrozo10.1.0"))
+                if (ZNet.instance.IsServer() && !vs.Contains("-renrozo" + ClientPatches.vrpversion))
                 {
-                    rpc.Invoke("Error", 3);
+                    rpc.Invoke("Error", (int)ZNet.ConnectionStatus.ErrorVersion);
 
                     ZLog.Log("Client " + rpc.m_socket.GetHostName() + " renrozo version error: " + vs);
                     ServerModerationLog("server", "", "version", "", "Client " + rpc.m_socket.GetHostName() + " renrozo version error: " + vs);
