@@ -50,18 +50,18 @@ namespace renrozo.Patches
                 };
                 var mushroomPiece = new CustomPiece(prefabName, "sapling_carrot", pieceConfig);
 
-                var test = PrefabManager.Instance.CreateClonedPrefab("CultivatedMushroomR", "Pickable_Mushroom");
-                if (test != null)
+                var cultivatedMushroom = PrefabManager.Instance.CreateClonedPrefab("CultivatedMushroomR", "Pickable_Mushroom");
+                if (cultivatedMushroom != null)
                 {
-                    Pickable _test1 = test.GetComponent<Pickable>();
+                    Pickable _pickable = cultivatedMushroom.GetComponent<Pickable>();
 
-                    if (_test1 != null)
+                    if (_pickable != null)
                     {
-                        _test1.m_amount = 4;
-                        _test1.m_respawnTimeMinutes = 0;
-                        _test1.m_hideWhenPicked = null;
+                        _pickable.m_amount = 4;
+                        _pickable.m_respawnTimeMinutes = 0;
+                        _pickable.m_hideWhenPicked = null;
                     }
-                    PrefabManager.Instance.AddPrefab(test);
+                    PrefabManager.Instance.AddPrefab(cultivatedMushroom);
                 }
                 Plant _plant = mushroomPiece.PiecePrefab.GetComponent<Plant>();
                 if (_plant != null)
@@ -72,7 +72,7 @@ namespace renrozo.Patches
                     _plant.m_grownPrefabs = null;
                     _plant.m_grownPrefabs = new GameObject[]
                     {
-                            test,
+                            cultivatedMushroom,
                     };
                 }
 

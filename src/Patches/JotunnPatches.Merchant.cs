@@ -476,9 +476,8 @@ namespace renrozo.Patches
 
                    // Coins for Tar
 
-                    string Destpath = "TankardGold";
-                    ref AssetBundle outputbundle = ref mushbundle;
-                    addvrpitem(Destpath, ref outputbundle, new ItemConfig
+                    string goldTankard = "TankardGold";
+                    addvrpitem(goldTankard, ref mushbundle, new ItemConfig
                     {
 
                         Requirements = new[]
@@ -488,9 +487,8 @@ namespace renrozo.Patches
                         }
 
                     });
-                    string Destpath2 = "BandGold";
-                    ref AssetBundle outputbundle2 = ref mushbundle;
-                    addvrpitem(Destpath2, ref outputbundle2, new ItemConfig
+                    string goldBand = "BandGold";
+                    addvrpitem(goldBand, ref mushbundle, new ItemConfig
                     {
 
                         Requirements = new[]

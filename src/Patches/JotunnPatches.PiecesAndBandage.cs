@@ -14,9 +14,9 @@ namespace renrozo.Patches
             try
             {
 
-                String vrpbundle = "renrozo_ward_admin";
-                String priest_but_stone = "guard_stone";
-                CustomPiece WardAdmin = new CustomPiece(vrpbundle, priest_but_stone, new PieceConfig
+                String wardAdminName = "renrozo_ward_admin";
+                String guardStone = "guard_stone";
+                CustomPiece WardAdmin = new CustomPiece(wardAdminName, guardStone, new PieceConfig
                 {
                     Name = "WardAdmin",
                     Description = "Protect your area admin",

@@ -147,9 +147,9 @@ namespace renrozo.Patches
 
                         }
 
-                        float x = itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Tool ? 10 : 5;
+                        float multiplier = itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Tool ? 10 : 5;
                         itemDrop.m_itemData.m_shared.m_canBeReparied=false;
-                        itemDrop.m_itemData.m_shared.m_maxDurability *= x;
+                        itemDrop.m_itemData.m_shared.m_maxDurability *= multiplier;
                     }
 
                     if (itemDrop && (itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Helmet || itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Shoulder || itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Chest || itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Legs || itemDrop.m_itemData.m_shared.m_itemType == ItemDrop.ItemData.ItemType.Utility))
@@ -194,16 +194,16 @@ namespace renrozo.Patches
                 StatusEffect soft = ObjectDB.instance.GetStatusEffect("SoftDeath".GetStableHashCode());
                 if (soft)
                 {
-                    SE_Stats harpoonone = ScriptableObject.CreateInstance<SE_Stats>();
-                    harpoonone.m_icon = soft.m_icon;
-                    harpoonone.m_name = "Wounded";
-                    harpoonone.name = "Wounded";
-                    harpoonone.m_ttl = 1800f;
-                    harpoonone.m_repeatInterval = 0;
-                    harpoonone.m_speedModifier = -0.1f;
+                    SE_Stats wounded = ScriptableObject.CreateInstance<SE_Stats>();
+                    wounded.m_icon = soft.m_icon;
+                    wounded.m_name = "Wounded";
+                    wounded.name = "Wounded";
+                    wounded.m_ttl = 1800f;
+                    wounded.m_repeatInterval = 0;
+                    wounded.m_speedModifier = -0.1f;
 
-                    CustomStatusEffect customHarpoon = new CustomStatusEffect(harpoonone, fixReference: false);
-                    ItemManager.Instance.AddStatusEffect(customHarpoon);
+                    CustomStatusEffect customWounded = new CustomStatusEffect(wounded, fixReference: false);
+                    ItemManager.Instance.AddStatusEffect(customWounded);
 
                     SE_Stats paniceff = ScriptableObject.CreateInstance<SE_Stats>();
                     paniceff.m_icon = soft.m_icon;
@@ -271,37 +271,37 @@ namespace renrozo.Patches
                 CustomStatusEffect csed = new CustomStatusEffect(sed, fixReference: false);
                 ItemManager.Instance.AddStatusEffect(csed);
 
-                SE_Stats boo = Object.Instantiate(item.m_itemData.m_shared.m_consumeStatusEffect) as SE_Stats;
-                if (boo != null)
+                SE_Stats musty = Object.Instantiate(item.m_itemData.m_shared.m_consumeStatusEffect) as SE_Stats;
+                if (musty != null)
                 {
-                    boo.name = "Musty";
-                    boo.m_cooldown = 300f;
-                    boo.m_name = "Musty";
-                    boo.m_tooltip = "this feels strange";
-                    boo.m_healthOverTime = 0;
-                    boo.m_staminaRegenMultiplier = 1f;
-                    boo.m_healthRegenMultiplier = 1f;
-                    boo.m_ttl = 600f;
+                    musty.name = "Musty";
+                    musty.m_cooldown = 300f;
+                    musty.m_name = "Musty";
+                    musty.m_tooltip = "this feels strange";
+                    musty.m_healthOverTime = 0;
+                    musty.m_staminaRegenMultiplier = 1f;
+                    musty.m_healthRegenMultiplier = 1f;
+                    musty.m_ttl = 600f;
                 }
 
-                CustomStatusEffect boozy = new CustomStatusEffect(boo, fixReference: false);
-                ItemManager.Instance.AddStatusEffect(boozy);
+                CustomStatusEffect cmusty = new CustomStatusEffect(musty, fixReference: false);
+                ItemManager.Instance.AddStatusEffect(cmusty);
 
-                SE_Stats boob = Object.Instantiate(item.m_itemData.m_shared.m_consumeStatusEffect) as SE_Stats;
-                if (boob != null)
+                SE_Stats poozy = Object.Instantiate(item.m_itemData.m_shared.m_consumeStatusEffect) as SE_Stats;
+                if (poozy != null)
                 {
-                    boob.name = "Poozy";
-                    boob.m_cooldown = 600f;
-                    boob.m_name = "Poozy";
-                    boob.m_tooltip = "i have a sinking feeling about this";
-                    boob.m_healthOverTime = 0;
-                    boob.m_staminaRegenMultiplier = 1f;
-                    boob.m_healthRegenMultiplier = 1f;
-                    boob.m_ttl = 20f;
+                    poozy.name = "Poozy";
+                    poozy.m_cooldown = 600f;
+                    poozy.m_name = "Poozy";
+                    poozy.m_tooltip = "i have a sinking feeling about this";
+                    poozy.m_healthOverTime = 0;
+                    poozy.m_staminaRegenMultiplier = 1f;
+                    poozy.m_healthRegenMultiplier = 1f;
+                    poozy.m_ttl = 20f;
                 }
 
-                CustomStatusEffect boosh = new CustomStatusEffect(boob, fixReference: false);
-                ItemManager.Instance.AddStatusEffect(boosh);
+                CustomStatusEffect cpoozy = new CustomStatusEffect(poozy, fixReference: false);
+                ItemManager.Instance.AddStatusEffect(cpoozy);
 
                 SE_Stats juice = Object.Instantiate(item.m_itemData.m_shared.m_consumeStatusEffect) as SE_Stats;
                 if (juice != null)
@@ -475,7 +475,7 @@ namespace renrozo.Patches
                     }
                 });
                 swampy.ItemDrop.m_itemData.m_shared.m_name = "Swamp Mush";
-                swampy.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = boosh.StatusEffect;
+                swampy.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = cpoozy.StatusEffect;
                 ItemManager.Instance.AddItem(swampy);
                 
                 CustomItem beer = new CustomItem("BeerSwamp", "Tankard", new ItemConfig()
@@ -489,7 +489,7 @@ namespace renrozo.Patches
                 beer.ItemDrop.m_itemData.m_shared.m_itemType = ItemType.Consumable;
                 beer.ItemDrop.m_itemData.m_shared.m_ammoType = item.m_itemData.m_shared.m_ammoType;
                 beer.ItemDrop.m_itemData.m_shared.m_attack.m_attackAnimation = "emote_drink";
-                beer.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = boosh.StatusEffect;
+                beer.ItemDrop.m_itemData.m_shared.m_consumeStatusEffect = cpoozy.StatusEffect;
                 beer.ItemDrop.m_itemData.m_shared.m_maxStackSize = 30;
                 ItemManager.Instance.AddItem(beer);
 
