@@ -41,8 +41,8 @@ namespace Renrozo
             txtPrefixURL.Text = result;
 
             int index;
-            string userId = String.Empty;
-            string password = String.Empty;
+            string storeNo = String.Empty;
+            string cashRegisterNo = String.Empty;
 
             if (result.Contains("/punch?"))
             {
@@ -59,24 +59,24 @@ namespace Renrozo
                 Util.LocalhostURL = result.Substring(0, index);
             }
 
-            string student = result.Substring(index + 1);
+            string param = result.Substring(index + 1);
 
-            if (student.Length > 0)
+            if (param.Length > 0)
             {
-                string[] tempArray = student.Split('_');
+                string[] tempArray = param.Split('_');
                 if (tempArray.Length < 2)
                     return;
-                userId = tempArray[0];
-                password = tempArray[1];
+                storeNo = tempArray[0];
+                cashRegisterNo = tempArray[1];
             }
 
             if (result.Contains("/punch?"))
             {
-                Application.Current.MainPage = new QRPunchPage(userId, password);
+                Application.Current.MainPage = new QRPunchPage(storeNo, cashRegisterNo);
             }
             else
             {
-                Util.Open_QR_URL(QR_URL_Request.LOGIN, userId, password);
+                Util.Open_QR_URL(QR_URL_Request.LOGIN, storeNo, cashRegisterNo);
             }
         }
     }
