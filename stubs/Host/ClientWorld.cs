@@ -1,4 +1,4 @@
-// The start example's client in the game, part 2: the world's objects that wards, death, portals, the anti-cheat and
+// The start example's client in the game, its world: the objects that wards, death, portals, the anti-cheat and
 // the gameplay tweaks meet, and the player's input for them (the README lists the commands).
 using HarmonyLib;
 using System;

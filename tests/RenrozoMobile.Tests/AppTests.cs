@@ -74,7 +74,7 @@ namespace RenrozoMobile.Tests
         }
 
         [Fact]
-        public void A1_StartsOnTheScannerPageWithItsOverlay()
+        public void StartsOnTheScannerPageWithItsOverlay()
         {
             string output = Start();
 
@@ -85,7 +85,7 @@ namespace RenrozoMobile.Tests
         // Each login code opens the browser once, though the camera sees it on several frames; back from the
         // browser, the scanner scans again.
         [Fact]
-        public void A2_LoginCodeOpensReadQRLogin()
+        public void LoginCodeOpensReadQRLogin()
         {
             string login = Picture(@"http://localhost:5000/QRCodes\12_3");
             string output = Start(login, login);
@@ -94,7 +94,7 @@ namespace RenrozoMobile.Tests
         }
 
         [Fact]
-        public void A3_PunchCodeShowsThePunchPageWhoseButtonsOpenReadQR()
+        public void PunchCodeShowsThePunchPageWhoseButtonsOpenReadQR()
         {
             string output = Start(Picture("http://localhost:5000/QRCodes/punch?12_3"), "Punch-In", "Punch-Out", "Cancel");
 
@@ -105,7 +105,7 @@ namespace RenrozoMobile.Tests
         }
 
         [Fact]
-        public void A4_MainPageScanButtonScansThroughTheScanningService()
+        public void MainPageScanButtonScansThroughTheScanningService()
         {
             string output = Show(new MainPage(), "Scan QR Code", Picture(@"http://localhost:5000/QRCodes\12_3"));
 
@@ -115,7 +115,7 @@ namespace RenrozoMobile.Tests
 
         // Once the alert's OK is tapped, the scanner scans the next code.
         [Fact]
-        public void A5_AnAddressThatCannotBeOpenedShowsTheErrorAlert()
+        public void AnAddressThatCannotBeOpenedShowsTheErrorAlert()
         {
             string output = Start(Picture(@"QRCodes\12_3"), "OK", Picture(@"http://h/QRCodes\12_3"));
 
@@ -129,7 +129,7 @@ namespace RenrozoMobile.Tests
         [InlineData("http://h/QRCodes/12_3")]
         [InlineData(@"http://h/QRCodes\12")]
         [InlineData("http://h/QRCodes/punch?12")]
-        public void A6_ScannerPageIgnoresMalformedCodes(string text)
+        public void ScannerPageIgnoresMalformedCodes(string text)
         {
             string output = Start(Picture(text), Picture(@"http://h/QRCodes\12_3"));
 

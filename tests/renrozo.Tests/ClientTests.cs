@@ -12,8 +12,9 @@ using Object = UnityEngine.Object;
 
 namespace renrozo.Tests
 {
-    // The client jobs C1-C5: a client in the game's main scene (behind the plugin's checks on ZNet.Awake and the
-    // handshake), its player spawned, the server played by the test.
+    // The client jobs on the plugin's checks, the spawn, skills, chat and the moderation log: a client in the game's
+    // main scene (behind the plugin's checks on ZNet.Awake and the handshake), its player spawned, the server played
+    // by the test.
     public class ClientTests
     {
         private static List<(string method, object[] parameters)> Sent(string method)
@@ -53,7 +54,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C1_HandshakeKicksWithoutTheRequiredPlugins_AwakeUnpatchesWithoutModifyDataRate()
+        public void HandshakeKicksWithoutTheRequiredPlugins_AwakeUnpatchesWithoutModifyDataRate()
         {
             TestHost.ClientGame("Bjorn");
             ZNet.instance.RPC_ClientHandshake(Host.s_server.m_rpc, false);
@@ -67,7 +68,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C2_SpawnAsksForClassAndWard_KeepsGroupsAndRecipesNotDeleted()
+        public void SpawnAsksForClassAndWard_KeepsGroupsAndRecipesNotDeleted()
         {
             TestHost.ClientGame("Bjorn");
             Assert.Equal("Bjorn", Sent("ServerGetClass").Single().parameters.Single());
@@ -84,7 +85,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C3_SkillsCapAt25Or50ByGroup_LaborerCarries100More()
+        public void SkillsCapAt25Or50ByGroup_LaborerCarries100More()
         {
             Player player = TestHost.ClientGame("Bjorn");
             SetClass("Laborer");
@@ -133,7 +134,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C4_ChatLogsTheLine_AdminCommands_LocalShouts_PingText_Ranges()
+        public void ChatLogsTheLine_AdminCommands_LocalShouts_PingText_Ranges()
         {
             Player player = TestHost.ClientGame("Staff 02");
             Chat chat = Chat.instance;
@@ -160,7 +161,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C4_BroadcastAndKeyResetAreForAdminsOnly()
+        public void BroadcastAndKeyResetAreForAdminsOnly()
         {
             TestHost.ClientGame("Bjorn");
             foreach (string line in new[] { "/bc reboot soon", "/resetglobalkeys" })
@@ -188,7 +189,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C5_PlayerActionsAreLogged()
+        public void PlayerActionsAreLogged()
         {
             Player player = TestHost.ClientGame("Bjorn");
             ItemDrop.ItemData sword = TestHost.Give(player, "SwordBronze");

@@ -13,7 +13,7 @@ using Xunit;
 
 namespace renrozo.Tests
 {
-    // The server jobs S1-S10. Each test starts the whitelist API replacement on a copy of its example state:
+    // The server jobs. Each test starts the whitelist API replacement on a copy of its example state:
     // Astrid new, Bjorn bound to steam id ...02, Grim banned, the admin Admin bound to ...05.
     public class ServerTests : IDisposable
     {
@@ -136,7 +136,7 @@ namespace renrozo.Tests
         private static object LastError(ZNetPeer peer) => peer.m_rpc.m_invoked.Last(c => c.method == "Error").parameters[0];
 
         [Fact]
-        public void S1_StartLogsFetchesAndMakesTheWardlist()
+        public void StartLogsFetchesAndMakesTheWardlist()
         {
             var output = new StringWriter();
             TextWriter console = Console.Out;
@@ -161,7 +161,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S2_NewCharacterIsBoundToTheSteamIdItFirstComesWith()
+        public void NewCharacterIsBoundToTheSteamIdItFirstComesWith()
         {
             Start();
             Assert.True(Host.Connect("111", "Astrid", V).IsReady());
@@ -191,7 +191,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S3_CheckWhiteListKicksWhoIsNotOnItAndEverybodyAtRebootKicking()
+        public void CheckWhiteListKicksWhoIsNotOnItAndEverybodyAtRebootKicking()
         {
             Start();
             ZNetPeer first = Spawned("111", "Astrid");
@@ -224,7 +224,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S4_ModerationLogRpcAndConnectionsGoToTheApiAndModerationTxt()
+        public void ModerationLogRpcAndConnectionsGoToTheApiAndModerationTxt()
         {
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "Bjorn", V);
@@ -238,7 +238,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S5_GetClassAnswersWithTheCharactersGroupsAndTheRecipes()
+        public void GetClassAnswersWithTheCharactersGroupsAndTheRecipes()
         {
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "bjorn", V);
@@ -252,7 +252,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S6_SetWardKeepsTheWardlistAndAnswersWhetherAWardIsLeft()
+        public void SetWardKeepsTheWardlistAndAnswersWhetherAWardIsLeft()
         {
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "Bjorn", V);
@@ -269,7 +269,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S7_BroadcastAndResetOfGlobalKeys()
+        public void BroadcastAndResetOfGlobalKeys()
         {
             Start();
             ZNetPeer bjorn = Host.Connect(BjornId, "Bjorn", V);
@@ -288,7 +288,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S8_ApiDataIsFetchedAgainAfter66SecondsOfFrames()
+        public void ApiDataIsFetchedAgainAfter66SecondsOfFrames()
         {
             Start();
             Assert.True(ZNet.instance.IsAllowed("111", "Astrid")); // new: the API binds her to 111
@@ -298,7 +298,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S8_RebootScheduleFollowsTheClock()
+        public void RebootScheduleFollowsTheClock()
         {
             Start();
             foreach (int minute in new[] { 10, 0, 1, 5, 9, 10 }) // the first 05:10 is before any warning
@@ -313,7 +313,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S9_VersionStringsAndThePeerVersionCheck()
+        public void VersionStringsAndThePeerVersionCheck()
         {
             Start();
             Assert.Equal(V, Version.GetVersionString());
@@ -325,7 +325,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void S10_AnyPublicPasswordIsValid()
+        public void AnyPublicPasswordIsValid()
         {
             TestHost.Client();
             Assert.True(FejdStartup.instance.IsPublicPasswordValid("dedicated", new World { m_name = "Dedicated" }));

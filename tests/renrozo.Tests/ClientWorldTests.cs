@@ -11,9 +11,10 @@ using Object = UnityEngine.Object;
 
 namespace renrozo.Tests
 {
-    // The client jobs C6-C10: a client in the game's main scene (behind the plugin's checks on ZNet.Awake and the
-    // handshake), its player spawned; others' pieces are placed as the world holds them.
-    public class ClientTests2
+    // The client jobs on wards, death, server portals, the anti-cheat and the gameplay tweaks: a client in the game's
+    // main scene (behind the plugin's checks on ZNet.Awake and the handshake), its player spawned; others' pieces are
+    // placed as the world holds them.
+    public class ClientWorldTests
     {
         // The actions of the JSON moderation logs sent to the server.
         private static List<string> Logged()
@@ -60,7 +61,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C6_WardRangeToggleFloamRechargeAndDecay()
+        public void WardRangeToggleFloamRechargeAndDecay()
         {
             Player player = TestHost.ClientGame("Bjorn");
             var ward = Place<PrivateArea>("guard_stone", Vector3.forward * 2f);
@@ -123,7 +124,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C7_DeathWearsArmour_Tombstone_RespawnAtTheDeathPointWoundedAndPanicked()
+        public void DeathWearsArmour_Tombstone_RespawnAtTheDeathPointWoundedAndPanicked()
         {
             Player player = TestHost.ClientGame("Bjorn");
             player.transform.position = new Vector3(30f, 0f, 40f);
@@ -179,7 +180,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C8_ServerPortalLogsOutAndTheMainMenuJoinsItsServer()
+        public void ServerPortalLogsOutAndTheMainMenuJoinsItsServer()
         {
             Player player = TestHost.ClientGame("Bjorn");
             var portal = Place<TeleportWorld>("portal_wood", Vector3.forward * 2f);
@@ -229,7 +230,7 @@ namespace renrozo.Tests
         [Theory]
         [InlineData("Bjorn", false)]
         [InlineData("Admin", true)]
-        public void C9_AntiCheatKicksCheatsAndHudsForAdminsOnly(string name, bool admin)
+        public void AntiCheatKicksCheatsAndHudsForAdminsOnly(string name, bool admin)
         {
             Player player = TestHost.ClientGame(name);
             var near = Spawn("Greyling", Vector3.forward * 9f).GetComponent<Character>();
@@ -270,7 +271,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C10_PlayerAndWorldTweaks()
+        public void PlayerAndWorldTweaks()
         {
             Player player = TestHost.ClientGame("Bjorn");
             ZNet.instance.SetNetTime(1500.0); // midday, when the game lets nobody sleep
@@ -304,7 +305,7 @@ namespace renrozo.Tests
         }
 
         [Fact]
-        public void C10_ObjectTweaks()
+        public void ObjectTweaks()
         {
             Player player = TestHost.ClientGame("Bjorn");
             var raft = Place<Ship>("Raft", new Vector3(100f, 0f, -100f)); // in the ocean
