@@ -798,8 +798,8 @@ namespace renrozo.Patches
                             if (Player.m_localPlayer)
                             {
                                 int hash = ZSyncAnimation.GetHash("attach_bed");
-                                bool flag = Player.m_localPlayer.m_zanim.m_animator.GetBool(hash);
-                                Player.m_localPlayer.m_zanim.SetBool("attach_bed", !flag);
+                                bool inBed = Player.m_localPlayer.m_zanim.m_animator.GetBool(hash);
+                                Player.m_localPlayer.m_zanim.SetBool("attach_bed", !inBed);
                             }
                         }
                     }

@@ -67,19 +67,19 @@ namespace renrozo.Patches
                 }));
 
                 //paved_road_v2
-                GameObject gameObject = PrefabManager.Instance.GetPrefab("paved_road_v2");
-                if (gameObject != null)
+                GameObject pavedRoad = PrefabManager.Instance.GetPrefab("paved_road_v2");
+                if (pavedRoad != null)
                 {
-                    Piece component = gameObject.GetComponent<Piece>();
-                    if (component)
+                    Piece piece = pavedRoad.GetComponent<Piece>();
+                    if (piece)
                     {
-                        component.m_allowAltGroundPlacement = false;
+                        piece.m_allowAltGroundPlacement = false;
                     }
-                    TerrainOp component2 = gameObject.GetComponent<TerrainOp>();
-                    if (component2)
+                    TerrainOp terrainOp = pavedRoad.GetComponent<TerrainOp>();
+                    if (terrainOp)
                     {
-                        component2.m_settings.m_smooth = false;
-                        component2.m_settings.m_level = false;
+                        terrainOp.m_settings.m_smooth = false;
+                        terrainOp.m_settings.m_level = false;
                     }
                 }
 
