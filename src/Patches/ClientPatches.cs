@@ -915,8 +915,8 @@ namespace renrozo.Patches
                     __instance.AddInworldText(go, senderID, pos, type, user, text);
                     return false;
                 }
-                else return true;
 
+                return true;
             }
         }
 
